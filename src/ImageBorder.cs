@@ -1,0 +1,874 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+
+using pf = DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms.Adornments {
+	/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/*'/>
+	[ System.ComponentModel.TypeConverter( typeof( ImageBorderConverter ) ) ]
+	public sealed class ImageBorder : MarshalByRefObject,
+		pf.IAdornment,
+		pf.IPersistable,
+		IBorderAdornment {
+		internal const string BorderImageName = "border01.bmp";
+		internal const string MaskImageName = "mask01.bmp";
+		internal const string MaskExtImageName = "maskExt01.bmp";
+
+		BorderPainterBase element;
+		AdornmentPainter skin;
+		bool bOwnSkin;
+		ImageBorderType type;
+		pf.IAdornmentHost host;
+		int id;
+		static BorderTypeInfo[] skins;
+		static bool initialized;
+
+		/// <summary>
+		/// Builds one cache slot per ImageBorderType value, and maps each type to the resource
+		/// folder it loads from; several types share the Arch, Solid or Rounded images.
+		/// </summary>
+		static ImageBorder() {
+			initialized = true;
+			int count = Enum.GetValues( typeof( ImageBorderType ) ).Length;
+			skins = new BorderTypeInfo[ count ];
+			// Slots default to their own type, so types not listed below load from a folder named
+			// after themselves.
+			for ( int n = 0; n < count; n++ ) {
+				skins[ n ].c = ( ImageBorderType )n;
+			}
+			// Types 3 to 5 reuse the Arch resource set; the type's own name still picks the bitmap
+			// inside it.
+			skins[ 3 ].c = ImageBorderType.Arch;
+			skins[ 4 ].c = ImageBorderType.Arch;
+			skins[ 5 ].c = ImageBorderType.Arch;
+			//
+			skins[ 7 ].c = ImageBorderType.Solid;
+			skins[ 8 ].c = ImageBorderType.Solid;
+			skins[ 9 ].c = ImageBorderType.Solid;
+			skins[ 10 ].c = ImageBorderType.Solid;
+			skins[ 11 ].c = ImageBorderType.Solid;
+			skins[ 12 ].c = ImageBorderType.Solid;
+			skins[ 13 ].c = ImageBorderType.Solid;
+			//
+			skins[ 17 ].c = ImageBorderType.Rounded;
+			skins[ 18 ].c = ImageBorderType.Rounded;
+			skins[ 19 ].c = ImageBorderType.Rounded;
+		}
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/constructor[@name=".ctor"]/*'/>
+		public ImageBorder() : this( ImageBorderType.RoundedShadow ) {
+		}
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/Methods/method[@name="ToString"]/*'/>
+		public override string ToString() {
+			return "Image Skin";
+		}
+		/// <summary>
+		/// Type is read or written first, then Color, so on load Set can rebuild the skin and keep
+		/// the loaded color.
+		/// </summary>
+		void pf.IPersistable.Serialize( bool bSet, pf.IPersistBase persist ) {
+			this.type = ( ImageBorderType )persist.Serialize( "Type", ( Enum )this.type, ( Enum )ImageBorderType.RoundedShadow );
+			persist.Serialize( "Color", ref element.BorderColor );
+			// On load the skin for the restored type is rebuilt with paint true, which releases
+			// the previous painter first.
+			if ( !bSet ) {
+				this.Set( this.type, true );
+			}
+		}
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/constructor[@name=".ctor2"]/*'/>
+		public ImageBorder( ImageBorderType type )
+			: this( type, Color.Empty ) {
+		}
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/constructor[@name=".ctor3"]/*'/>
+		public ImageBorder( ImageBorderType type, Color color )  {
+			// Set runs with paint false because no element or skin exists yet to release.
+			this.Set( type, false );
+			if ( !color.IsEmpty ) {
+				this.element.EffectiveColor( color );
+			}
+		}
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/constructor[@name=".ctor4"]/*'/>
+		public ImageBorder( string fileName ) {
+			// An id of -1 marks a file-based skin, so Draw takes no shared cache mutex for it.
+			this.id = -1;
+			AdornmentPainter skin = null;
+			string ext = Path.GetExtension( fileName ).ToLower( CultureInfo.CurrentCulture );
+			this.bOwnSkin = false;
+			if ( ext == ".resources" ) {
+				// resource file containing a skin
+				EmbeddedResources res = new EmbeddedResources( null, fileName );
+				skin = new StockBorderAdornment( res,
+					null,
+					res,
+					BorderImageName,
+					Path.GetFileNameWithoutExtension( fileName ) + ".txt",
+					null
+				);
+				res.Dispose( );
+			}
+			// Only ".resources" files produce a skin; any other extension ends in the exception
+			// below, leaving the object unusable.
+			if ( skin != null ) {
+				element = skin.GetLayout( );
+				this.skin = skin;
+				return;
+			}
+			throw new Exception( );
+		}
+		/// <summary>
+		/// The skin is disposed only when bOwnSkin is false; a skin from Set stays in the static
+		/// cache shared by every instance of that type.
+		/// </summary>
+		void IDisposable.Dispose( ) {
+			element.ReleaseResources( );
+			if ( !this.bOwnSkin ) {
+				this.skin.Dispose( );
+			}
+		}
+		/// <summary>
+		/// The current color and frame ambient are saved before anything is released, then copied
+		/// onto the new layout, so changing Type keeps a custom color.
+		/// </summary>
+		void Set( ImageBorderType type, bool paint ) {
+			int id = ( int )type;
+			Color clrExternal = Color.Empty;
+			pf.IFrameAmbient frameAmbient = null;
+			if ( element != null ) {
+				clrExternal = element.BorderColor;
+				frameAmbient = element.FrameAmbient;
+			}
+			if ( paint ) {
+				( ( IDisposable )this ).Dispose( );
+			}
+			this.type = type;
+			this.id = id;
+			// The type's integer value indexes the cache array, so enum values must stay
+			// contiguous from zero.
+			BorderTypeInfo info = skins[ id ];
+			AdornmentPainter skinBase;
+			// A cached painter is reused; otherwise the built-in resources are loaded once and
+			// stored for later instances.
+			if ( info.cf != null ) {
+				skinBase = info.cf;
+			} else {
+				// built-in skins
+				string defBmp = type.ToString( );
+				AdornmentSource source = new EmbeddedResources( "Res.", info.c.ToString( ) );
+				AdornmentSource res = source;
+				string defTxt;
+				// A border.txt in the resource set, when it is present and not empty, wraps the
+				// source before the painter is built.
+				AdornmentPainter.ReadFlags( source, "border.txt", out defTxt );
+				if ( !string.IsNullOrEmpty( defTxt ) ) {
+					source = AdornmentHelper.a( source, defTxt );
+				}
+				skinBase = new StockBorderAdornment( source, null, res, defBmp, null, null );
+				// Stores into the cache only once the static constructor has run.
+				if ( initialized ) {
+					skins[ id ].a( skinBase );
+				}
+				// The wrapper is disposed separately only when it is a different object from the
+				// raw resource source.
+				res.Dispose( );
+				if ( source != res ) {
+					source.Dispose( );
+				}
+			}
+			element = skinBase.GetLayout( );
+			this.skin = skinBase;
+			// Marks the skin as coming from the cache so Dispose leaves it alive.
+			this.bOwnSkin = true;
+			if ( !clrExternal.IsEmpty ) {
+				element.BorderColor = clrExternal;
+			}
+			element.FrameAmbient = frameAmbient;
+			this.UpdateElementColor( );
+		}
+
+		/// <summary>
+		/// Paints one horizontal run: a left corner, a stretched center, then a right corner. Slots
+		/// carrying flag c are bottom slots and are aligned upward from m.a, but never above m.q.
+		/// </summary>
+		void PaintEdge( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo m, BorderSlot slotLt, BorderSlot slotCtr, BorderSlot slotRt, out int heightLt, out int heightRt ) {
+			Size maskLt = element.MeasureSlot( slotLt ),
+				maskCtr = element.MeasureSlot( slotCtr ),
+				maskRt = element.MeasureSlot( slotRt );
+			bool bBottom = ( slotLt & BorderSlot.c ) != 0;
+			int dx = maskLt.Width, dy = maskLt.Height;
+			int top = m.a;
+			Rectangle r01 = new Rectangle( r.Left, top, dx, dy );
+			int minTop = m.q;
+			Bitmap bmp = null;
+			pf.IGraphicsEx gxDst = null;
+			Point pt = r01.Location;
+			// Bit 256 of paintBar sends the run into an offscreen bitmap as tall as the tallest of
+			// the three slots, then copies it back. That is why top becomes dy and minTop becomes
+			// 0.
+			if ( ( ( int )pi.paintBar & 256 ) != 0 ) {
+				dy = Math.Max( Math.Max( maskLt.Height, maskCtr.Height ), maskRt.Height );
+				bmp = new Bitmap( r.Width, dy );
+				gxDst = pi.gx;
+				Graphics g = Graphics.FromImage( bmp );
+				pi.gx = new pf.GraphicsEx( g );
+				r01.X = 0;
+				r01.Y = 0;
+				top = dy;
+				minTop = 0;
+			}
+			if ( bBottom ) {
+				r01.Y = Math.Max( top - maskLt.Height, minTop );
+			}
+			element.Draw( pi.gx, slotLt, ref r01 );
+			r01.Offset( dx, 0 );
+			// The center fills what the two corners leave. For example, a width of 200 with 12 and
+			// 14 pixel corners gives a 174 pixel center.
+			r01.Width = r.Width - dx - maskRt.Width;
+			r01.Height = maskCtr.Height;
+			if ( bBottom ) {
+				r01.Y = Math.Max( top - maskCtr.Height, minTop );
+			}
+			element.Draw( pi.gx, slotCtr, ref r01, bBottom ? skin.MarginBounds.Height : skin.MarginBounds.Top, true );
+			r01.X = r01.Right;
+			r01.Size = maskRt;
+			if ( bBottom ) {
+				r01.Y = Math.Max( top - maskRt.Height, minTop );
+			}
+			element.Draw( pi.gx, slotRt, ref r01 );
+			// heightLt is the tallest of the three slots when buffered, otherwise the left
+			// corner's height.
+			heightLt = dy;
+			heightRt = maskRt.Height;
+			// With option b the widest corners seen so far are kept in m.o and m.p.
+			if ( ( m.k & BorderOptions.b ) != 0 ) {
+				m.o = Math.Max( m.o, dx );
+				m.p = Math.Max( m.p, maskRt.Width );
+			}
+			if ( gxDst != null ) {
+				if ( bBottom ) {
+					// A bottom run was drawn upward from m.a, so the buffered copy moves up by the
+					// bitmap height.
+					pt.Y -= dy;
+				}
+				gxDst.DrawImage( bmp, pt.X, pt.Y );
+				( (IDisposable)pi.gx ).Dispose( );
+				pi.gx = gxDst;
+				bmp.Dispose( );
+			}
+		}
+
+		/// <summary>
+		/// Paints one vertical side strip and returns the slot height. A zero or negative height
+		/// draws nothing but still returns that height.
+		/// </summary>
+		int PaintSide( ref pf.PaintInfo pi, ref Rectangle r, int DY, BorderSlot slot, ref LayoutInfo m ) {
+			Size mask = element.MeasureSlot( slot );
+			if ( r.Height <= 0 ) {
+				return mask.Height;
+			}
+			int margin = slot == BorderSlot.ao ? skin.MarginBounds.Left : skin.MarginBounds.Width;
+			// Right-hand slots (flag g) are passed r.X as the outer right edge, so the strip moves
+			// left by its own width.
+			if ( ( slot & BorderSlot.g ) != 0 ) {
+				r.X -= mask.Width;
+			}
+			r.Width = mask.Width;
+			Bitmap bmp = null;
+			pf.IGraphicsEx gxDst = null;
+			Point pt = r.Location;
+			// Uses the same offscreen path as PaintEdge when bit 256 is set.
+			if ( ( ( int )pi.paintBar & 256 ) != 0 ) {
+				bmp = new Bitmap( mask.Width, r.Height );
+				gxDst = pi.gx;
+				Graphics g = Graphics.FromImage( bmp );
+				pi.gx = new pf.GraphicsEx( g );
+				r.X = 0;
+				r.Y = 0;
+			}
+			element.Draw( pi.gx, slot, ref r, margin, false );
+			if ( gxDst != null ) {
+				gxDst.DrawImage( bmp, pt.X, pt.Y );
+				( (IDisposable)pi.gx ).Dispose( );
+				pi.gx = gxDst;
+				bmp.Dispose( );
+			}
+			return mask.Height;
+		}
+
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/Properties/property[@name="AssemblyName"]/*'/>
+		[ System.ComponentModel.Browsable( false ) ]
+		[ System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never ) ]
+		public string AssemblyName {
+			get {
+				return this.GetType( ).Assembly.GetName( ).Name;
+			}
+			set {
+			}
+		}
+
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/Properties/property[@name="Color"]/*'/>
+		[ EldevexDescription( "ImageBorder.Color" ) ]
+		[ System.ComponentModel.NotifyParentProperty( true ) ]
+		public Color Color {
+			get {
+				return element.EffectiveColor( );
+			}
+			// Marks the host dirty without a relayout; a color change does not alter geometry.
+			set {
+				element.EffectiveColor( value );
+				if ( host != null ) {
+					host.OnAdornmentDirty( false, false );
+				}
+			}
+		}
+
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/Properties/property[@name="Type"]/*'/>
+		[ EldevexDescription( "ImageBorder.Type" ) ]
+		[ System.ComponentModel.NotifyParentProperty( true ) ]
+		[ System.ComponentModel.DefaultValue( ImageBorderType.RoundedShadow ) ]
+		[ System.ComponentModel.DesignerSerializationVisibility( System.ComponentModel.DesignerSerializationVisibility.Hidden ) ]
+		public ImageBorderType Type {
+			get {
+				return this.type;
+			}
+			// A Type change rebuilds the skin and asks the host for a full relayout.
+			set {
+				if ( this.type == value ) {
+					return;
+				}
+				this.Set( value, true );
+				if ( host != null ) {
+					host.OnAdornmentDirty( true, true );
+				}
+			}
+		}
+
+		[ System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never ) ]
+		public pf.IBorderPainter GetPainter( Color colorExternal ) {
+			element.UpdateColor( skin, colorExternal );
+			return element;
+		}
+
+		[ System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never ) ]
+		public bool ShouldSerializeColor( ) {
+			return !element.BorderColor.IsEmpty;
+		}
+
+		[ System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never ) ]
+		public bool ShouldSerializeAssemblyName( ) {
+			return false;
+		}
+
+		[ System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never ) ]
+		public void ResetColor( ) {
+			Color = Color.Empty;
+		}
+
+		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/Methods/method[@name="Draw"]/*'/>
+		public void Draw( Graphics g, Rectangle r, Color clrExternal ) {
+			pf.GraphicsEx gx = new pf.GraphicsEx( g );
+			pf.AdornmentInfo info = new pf.AdornmentInfo( );
+			info.bNoBack = true;
+			info.clrExternal = clrExternal;
+			pf.PaintInfo pi = new pf.PaintInfo( );
+			pi.adornment = this;
+			pi.gx = gx;
+			pi.adornmentInfo = info;
+			( ( pf.IAdornment )this ).Draw( pf.AdornmentItem.Background, gx, ref r, ref info, ref pi );
+			// Detaches the caller's Graphics before the wrapper goes away.
+			gx.Graphics = null;
+		}
+
+		pf.AdornmentFlags pf.IAdornment.Draw( pf.AdornmentItem item, pf.IGraphicsEx gx, ref Rectangle r, ref pf.AdornmentInfo info, ref pf.PaintInfo pi ) {
+			pf.SmoothFlags smooth = gx.Smooth;
+			// Smoothing is turned off so bitmap slices line up on whole pixels, and it is restored
+			// after painting.
+			gx.Smooth = 0;
+			Mutex m = null;
+			// Instances sharing a cached skin take its mutex, when one exists, so the shared
+			// painter is not drawn from two threads at once. It is released in finally even if
+			// drawing throws.
+			if ( initialized && this.id != -1 ) {
+				m = skins[ this.id ].b;
+				if ( m != null ) {
+					m.WaitOne( );
+				}
+			}
+			try {
+				switch ( item ) {
+					case pf.AdornmentItem.Background:
+						this.DrawBackground( ref info, ref pi, ref r, true );
+						break;
+					case pf.AdornmentItem.Adornment:
+						this.DrawAdornment( ref pi, ref r, ( DockArea )info.nParam, ref info );
+						break;
+					case pf.AdornmentItem.Mask:
+						// The Mask item is drawn only by skins with an internal rectangle.
+						if ( ( skin.Flags & PainterFlags.InternalRect ) != 0 ) {
+							this.Mask( ref pi, ref r, ref info );
+						}
+						break;
+				}
+			} finally {
+				if ( m != null ) {
+					m.ReleaseMutex( );
+				}
+			}
+			gx.Smooth = smooth;
+			return ( pf.AdornmentFlags )1;
+		}
+
+		void pf.IAdornment.RecalcLayout( pf.AdornmentItem item, ref Rectangle int00, ref Rectangle s, int nFlags ) {
+			switch ( item ) {
+				case pf.AdornmentItem.Background:
+					// Skin items are given to the host during layout, before the inner rectangle
+					// is computed.
+					if ( host != null && skin.Items != null ) {
+						AdornmentElementDrawer[] mix = skin.Items;
+						for ( int n = 0; n < mix.Length; n++ ) {
+							AdornmentElementDrawer m2 = mix[ n ];
+							m2.Draw( host );
+						}
+					}
+					// Without MaskExternal, s gets the inner rectangle and int00 is reduced to
+					// content only when nFlags is 0. With MaskExternal, only a nonzero nFlags
+					// reduces int00.
+					if ( ( skin.Flags & PainterFlags.MaskExternal ) == 0 ) {
+						s = element.ComputeInnerRect( ref int00, ref skin.LabelBounds );
+						if ( nFlags == 0 ) {
+							element.TryGetContentRect( ref int00, true, skin );
+						}
+					} else if ( nFlags != 0 ) {
+						element.TryGetContentRect( ref int00, true, skin );
+					}
+					break;
+				case pf.AdornmentItem.Adornment:
+					this.Adornment( ref int00, ref s, ( DockArea )nFlags );
+					break;
+				case pf.AdornmentItem.Mask:
+					if ( ( skin.Flags & PainterFlags.InternalRect ) != 0 ) {
+						this.FrameUpdate( ref int00 );
+					}
+					break;
+			}
+		}
+
+		void pf.IAdornment.GetInternalOffset( pf.IAdornment innerElement, DockArea edge, out int pos, out int size ) {
+			// Vertical-ish edges use the icon bounds' top and height, and the rest use its left
+			// and width.
+			if ( AdornmentHelper.a( edge ) ) {
+				pos = skin.IconBounds.Top;
+				size = skin.IconBounds.Height;
+				return;
+			}
+			pos = skin.IconBounds.Left;
+			size = skin.IconBounds.Width;
+		}
+
+		pf.AdornmentFlags pf.IAdornment.Flags {
+			get {
+				pf.AdornmentFlags arf = pf.AdornmentFlags.RaiseFrameSize;
+				if ( ( skin.Flags & PainterFlags.AdvancedDib ) != 0 ) {
+					arf |= ( pf.AdornmentFlags )2;
+				}
+				if ( ( skin.Flags & PainterFlags.MaskExternal ) == 0 ) {
+					arf |= ( pf.AdornmentFlags )4;
+				}
+				if ( ( skin.Flags & PainterFlags.InternalLine ) != 0 ) {
+					arf |= pf.AdornmentFlags.LowerClientArea;
+				}
+				return arf;
+			}
+		}
+
+		pf.IAdornmentHost pf.IAdornment.Host {
+			get {
+				return host;
+			}
+			set {
+				host = value;
+				element.FrameAmbient = value.FrameAmbient;
+				this.UpdateElementColor( );
+			}
+		}
+
+		/// <summary>
+		/// The skin's own color source is reported to the host only when both bits of 3072 are set;
+		/// otherwise 0 is sent.
+		/// </summary>
+		void UpdateElementColor( ) {
+			if ( host == null ) {
+				return;
+			}
+			pf.ElementColor elementColor = 0;
+			if ( ( skin.Flags & ( PainterFlags )3072 ) == ( PainterFlags )3072 ) {
+				elementColor = skin.ColorSource;
+			}
+			host.SetElementInfo( ( pf.AdornmentElement )1, elementColor );
+		}
+
+		/// <summary>
+		/// Paints the top run, both sides, then the bottom run. Side heights leave out the top run
+		/// and the bottom corners; for a height of 100, a 10 pixel top and an 8 pixel bottom-left,
+		/// the left side is 82 pixels.
+		/// </summary>
+		void PaintFrame( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo m ) {
+			int heightSide, heightLt, heightRt;
+			Rectangle r01 = new Rectangle( 0, 0, 0, 0 );
+			element.ShrinkByBorder( ref r, skin );
+			this.PaintEdge( ref pi, ref r, ref m, m.c, m.d, m.e, out heightLt, out heightRt );
+			// The top run's height becomes the floor the bottom run may not go above.
+			m.q = Math.Max( heightLt, heightRt );
+			r01.X = r.Left;
+			r01.Y = r.Top + heightLt;
+			r01.Height = r.Height - ( heightLt + element.MeasureSlot( m.f ).Height );
+			heightSide = this.PaintSide( ref pi, ref r01, heightLt, m.i, ref m );
+			r01.X = r.Right;
+			r01.Y = r.Top + heightRt;
+			r01.Height = r.Height - ( heightRt + element.MeasureSlot( m.h ).Height );
+			this.PaintSide( ref pi, ref r01, heightLt, m.j, ref m );
+			heightLt += heightSide;
+			m.b = heightLt;
+			m.a = r.Bottom;
+			this.PaintEdge( ref pi, ref r, ref m, m.f, m.g, m.h, out heightLt, out heightRt );
+			m.cg = Math.Max( heightLt, heightRt );
+		}
+
+		/// <summary>
+		/// Order: gradient, border tint, back fill, frame, skin items. Each later step paints over
+		/// the earlier ones.
+		/// </summary>
+		void DrawBackground( ref pf.AdornmentInfo info, ref pf.PaintInfo pi, ref Rectangle r, bool bItems ) {
+			Rectangle r1 = r;
+			pf.IGraphicsEx gx = pi.gx;
+			Rectangle t;
+			if ( ( skin.Flags & PainterFlags.GradientList ) != 0 ) {
+				Rectangle[] gradient = element.LayoutSides( skin.Segments, r );
+				if ( gradient != null ) {
+					Color clrTop, clrBottom;
+					if ( element.BorderColor.IsEmpty ) {
+						clrTop = ( ( pf.IAmbientDisplay )element.FrameAmbient ).GetElementColor( skin.ColorSource );
+					} else {
+						clrTop = element.BorderColor;
+					}
+					clrBottom = ( ( pf.IAmbientDisplay )element.FrameAmbient ).GetElementColor( skin.GradientColor );
+					Brush brushGradient = new System.Drawing.Drawing2D.LinearGradientBrush( r1, clrTop, clrBottom, skin.GradientMode );
+					pi.gx.FillRectangles( brushGradient, gradient );
+					brushGradient.Dispose( );
+				}
+			}
+			element.UpdateColor( skin, info.clrExternal );
+			element.ShrinkByBorder( ref r, skin );
+			// adjX and adjY are how much the border shrink took beyond the skin's border; the
+			// right and bottom tint bands grow by that much to cover it.
+			int adjX = r1.Width - r.Width, adjY = r1.Height - r.Height;
+			// A Transparent external color skips the tint bands and the external corners.
+			if ( info.clrExternal != System.Drawing.Color.Transparent ) {
+				Brush brush = new SolidBrush( info.clrExternal );
+				Rectangle border = skin.BorderBounds;
+				if ( border.Top != 0 ) {
+					t = new Rectangle( r1.Left, r1.Top, r1.Width, border.Top );
+					gx.FillRectangle( brush, t );
+				}
+				if ( border.Left != 0 ) {
+					t = new Rectangle( r1.Left, r1.Top, border.Left, r1.Height );
+					gx.FillRectangle( brush, t );
+				}
+				if ( border.Height != 0 ) {
+					t = new Rectangle( r1.Left, r1.Bottom - border.Height - adjY, r1.Width, border.Height + adjY );
+					gx.FillRectangle( brush, t );
+				}
+				if ( border.Width != 0 ) {
+					t = new Rectangle( r1.Right - border.Width - adjX, r1.Top, border.Width + adjX, r1.Height );
+					gx.FillRectangle( brush, t );
+				}
+				brush.Dispose( );
+				if ( ( skin.Flags & PainterFlags.ExternalCorners ) != 0 ) {
+					element.Paint( ref pi, ref r1 );
+				}
+			}
+			t = element.ComputeInnerRect( ref r, ref skin.LabelBounds );
+			if ( !info.bNoBack ) {
+				// When the back styles differ, a translucent back first gets info's own back, then
+				// any nonzero alpha gets pi's back.
+				if ( info.adornmentBack == pi.adornmentBack ) {
+					AdornmentHelper.a( ref pi, ref t, pi.adornmentBack, info.clrBack );
+				} else {
+					if ( info.clrBack.A != 255 ) {
+						AdornmentHelper.a( ref pi, ref t, info.adornmentBack, info.clrBack );
+					}
+					if ( info.clrBack.A != 0 ) {
+						AdornmentHelper.a( ref pi, ref t, pi.adornmentBack, info.clrBack );
+					}
+				}
+			}
+			info.rBack = t;
+			LayoutInfo c = new LayoutInfo( );
+			c.k = 0;
+			c.b = 0;
+			c.a = r.Top;
+			c.l = info.clrBack;
+			c.m = info.clrExternal;
+			c.c = BorderSlot.al;
+			c.d = BorderSlot.am;
+			c.e = BorderSlot.an;
+			c.f = BorderSlot.aq;
+			c.g = BorderSlot.ar;
+			c.h = BorderSlot.@as;
+			c.i = BorderSlot.ao;
+			c.j = BorderSlot.ap;
+			this.PaintFrame( ref pi, ref r, ref c );
+			if ( bItems && info.host != null && skin.Items != null ) {
+				AdornmentElementDrawer[] infoItems = skin.Items;
+				for ( int n = 0; n < infoItems.Length; n++ ) {
+					AdornmentElementDrawer m2 = infoItems[ n ];
+					m2.DrawWithOffset( info.host, pi.gx, ref r );
+				}
+			}
+			element.TryGetContentRect( ref r, false, skin );
+		}
+
+		void DrawAdornment( ref pf.PaintInfo pi, ref Rectangle int00, DockArea edge, ref pf.AdornmentInfo ai ) {
+			// MaskExternal skins reserve a strip of CornerRadius (sides) or Spacing (top and
+			// bottom), fill it with the external color, then paint a full background into the
+			// rest.
+			if ( ( skin.Flags & PainterFlags.MaskExternal ) != 0 ) {
+				int dim, pos;
+				Rectangle strip;
+				if ( AdornmentHelper.a( edge ) ) {
+					dim = skin.CornerRadius;
+					int00.Width -= dim;
+					if ( edge == DockArea.Left ) {
+						pos = int00.X;
+						int00.X += dim;
+					} else {
+						pos = int00.Right;
+					}
+					strip = new Rectangle( pos, int00.Y, dim, int00.Height );
+				} else {
+					dim = skin.Spacing;
+					int00.Height -= dim;
+					if ( edge == DockArea.Top ) {
+						pos = int00.Y;
+						int00.Y += dim;
+					} else {
+						pos = int00.Bottom;
+					}
+					strip = new Rectangle( int00.X, pos, int00.Width, dim );
+				}
+				AdornmentHelper.a( ref pi, ref strip, null, ai.clrExternal );
+				this.DrawBackground( ref ai, ref pi, ref int00, false );
+				return;
+			}
+			// Otherwise the part of rBack beside the docked area is filled, and rBack is reduced
+			// by it plus the scroll bounds, so the next docked element gets the remainder.
+			Rectangle ext1 = ai.rBack;
+			int adj;
+			if ( AdornmentHelper.a( edge ) ) {
+				if ( edge == DockArea.Right ) {
+					ext1.Width = ext1.Right - int00.Right + int00.Width - skin.ClientBounds.Width;
+					ext1.X = ai.rBack.Right - ext1.Width;
+					adj = ext1.Width + skin.ScrollBounds.Width;
+				} else {
+					if ( ( skin.Flags & PainterFlags.InternalLine ) != 0 ) {
+						ext1.Width = int00.Left - ext1.Left + int00.Width;
+						adj = ext1.Width;
+					} else {
+						ext1.Width = ext1.Left - int00.Left + int00.Width;
+						ext1.Width += skin.ClientBounds.Left;
+						adj = ext1.Width + skin.ScrollBounds.Left;
+					}
+					ai.rBack.X += adj;
+				}
+				ai.rBack.Width -= adj;
+			} else {
+				if ( edge == DockArea.Bottom ) {
+					ext1.Height = ext1.Bottom - int00.Bottom + int00.Height - skin.ClientBounds.Height;
+					ext1.Y = ai.rBack.Bottom - ext1.Height;
+					adj = ext1.Height + skin.ScrollBounds.Height;
+				} else {
+					if ( ( skin.Flags & PainterFlags.InternalLine ) != 0 ) {
+						ext1.Height = int00.Top - ext1.Top + int00.Height;
+						adj = ext1.Height;
+					} else {
+						ext1.Height = ext1.Top - int00.Top + int00.Height;
+						ext1.Height += skin.ClientBounds.Top;
+						adj = ext1.Height + skin.ScrollBounds.Top;
+					}
+					ai.rBack.Y += adj;
+				}
+				ai.rBack.Height -= adj;
+			}
+			if ( !ai.bNoBack ) {
+				AdornmentHelper.a( ref pi, ref ext1, pi.adornmentBack, ai.clrBack );
+			}
+			// Draws the dock frame as two caps and a stretched middle, then removes the icon or
+			// value bounds from int00.
+			ext1 = int00;
+			if ( AdornmentHelper.a( edge ) ) {
+				if ( !ai.bNoAdornment ) {
+					Size szTop = element.MeasureSlot( BorderSlot.at ),
+						szBottom = element.MeasureSlot( BorderSlot.av );
+					if ( edge == DockArea.Right ) {
+						ext1.X = ext1.Right - skin.CornerRadius;
+					} else {
+						ext1.X += skin.IconBounds.Left;
+					}
+					ext1.Y -= skin.IconBounds.Top;
+					ext1.Size = szTop;
+					element.Draw( pi.gx, BorderSlot.at, ref ext1 );
+					ext1.Y += szTop.Height;
+					// The middle covers the docked height plus the icon overhang above and below,
+					// minus both caps.
+					ext1.Height = int00.Height + skin.IconBounds.Top + skin.IconBounds.Height - ( szTop.Height + szBottom.Height );
+					Size szMiddle = element.MeasureSlot( BorderSlot.au );
+					ext1.Width = szMiddle.Width;
+					element.Draw( pi.gx, BorderSlot.au, ref ext1, skin.MarginBounds.Left, false );
+					ext1.Y = int00.Bottom - szBottom.Height + skin.IconBounds.Height;
+					ext1.Size = szBottom;
+					element.Draw( pi.gx, BorderSlot.av, ref ext1 );
+				}
+				int w = skin.IconBounds.Width;
+				if ( edge == DockArea.Left ) {
+					int00.X += w;
+				}
+				int00.Width -= w;
+				return;
+			}
+			if ( !ai.bNoAdornment ) {
+				Size szLeft = element.MeasureSlot( BorderSlot.aw ),
+					szRight = element.MeasureSlot( BorderSlot.ay );
+				if ( edge == DockArea.Bottom ) {
+					ext1.Y = ext1.Bottom - skin.Spacing;
+				} else {
+					ext1.Y += skin.ValueBounds.Top;
+				}
+				ext1.X -= skin.ValueBounds.Left;
+				ext1.Size = szLeft;
+				element.Draw( pi.gx, BorderSlot.aw, ref ext1 );
+				ext1.X += szLeft.Width;
+				ext1.Width = int00.Width + skin.ValueBounds.Left + skin.ValueBounds.Width - ( szLeft.Width + szRight.Width );
+				Size szCenter = element.MeasureSlot( BorderSlot.ax );
+				ext1.Height = szCenter.Height;
+				element.Draw( pi.gx, BorderSlot.ax, ref ext1, skin.MarginBounds.Left, true );
+				ext1.X = int00.Right - szRight.Width + skin.ValueBounds.Width;
+				ext1.Size = szRight;
+				element.Draw( pi.gx, BorderSlot.ay, ref ext1 );
+			}
+			int h = skin.ValueBounds.Height;
+			if ( edge == DockArea.Top ) {
+				int00.Y += h;
+			}
+			int00.Height -= h;
+		}
+
+		/// <summary>
+		/// An inner adornment, when there is one, draws the mask using this border's effective
+		/// color; the caller's external color is restored afterwards.
+		/// </summary>
+		void Mask( ref pf.PaintInfo pi, ref Rectangle r, ref pf.AdornmentInfo ai ) {
+			pf.IAdornment inner = element.Adornment;
+			if ( inner != null ) {
+				Color clrTmp = ai.clrExternal;
+				ai.clrExternal = element.EffectiveColor( );
+				inner.Draw( pf.AdornmentItem.Background, pi.gx, ref r, ref ai, ref pi );
+				ai.clrExternal = clrTmp;
+				return;
+			}
+			element.ShrinkByBorder( ref r, skin );
+			BorderSlot slotTop, slotLeft, slotRight, slotBottom;
+			if ( ( skin.Flags & PainterFlags.InternalRectExtra ) != 0 ) {
+				slotTop = BorderSlot.a3;
+				slotLeft = BorderSlot.a4;
+				slotRight = BorderSlot.a5;
+				slotBottom = BorderSlot.a6;
+			} else {
+				slotTop = BorderSlot.ax;
+				slotLeft = BorderSlot.au;
+				slotRight = BorderSlot.au;
+				slotBottom = BorderSlot.ax;
+			}
+			LayoutInfo c = new LayoutInfo( );
+			c.k = BorderOptions.a;
+			bool bBg;
+			// Back fill behind the edges happens only when the back color differs from the
+			// external color and is not Transparent.
+			if ( ai.clrBack != ai.clrExternal ) {
+				bBg = ai.clrBack != System.Drawing.Color.Transparent;
+			} else {
+				bBg = false;
+			}
+			if ( bBg ) {
+				c.k |= BorderOptions.b;
+			}
+			c.b = 0;
+			c.a = r.Top;
+			c.l = ai.clrBack;
+			c.m = ai.clrExternal;
+			c.c = BorderSlot.az;
+			c.d = slotTop;
+			c.e = BorderSlot.a0;
+			c.f = BorderSlot.a1;
+			c.g = slotBottom;
+			c.h = BorderSlot.a2;
+			c.i = slotLeft;
+			c.j = slotRight;
+			if ( bBg ) {
+				Rectangle[] edges = element.LayoutSides( skin.Edges, r );
+				if ( edges != null ) {
+					Brush brush = new SolidBrush( ai.clrBack );
+					pi.gx.FillRectangles( brush, edges );
+					brush.Dispose( );
+				}
+			}
+			this.PaintFrame( ref pi, ref r, ref c );
+			this.FrameUpdate( ref r );
+		}
+
+		/// <summary>
+		/// Layout counterpart of DrawAdornment: it removes the same dimension from int00 and the
+		/// scroll bounds from ext1, so painting and layout agree.
+		/// </summary>
+		void Adornment( ref Rectangle int00, ref Rectangle ext1, DockArea edge ) {
+			int dim, dimExt;
+			bool bMaskExternal = ( skin.Flags & PainterFlags.MaskExternal ) != 0;
+			if ( bMaskExternal ) {
+				element.TryGetContentRect( ref int00, true, skin );
+			}
+			if ( AdornmentHelper.a( edge ) ) {
+				dim = bMaskExternal ? skin.CornerRadius : skin.IconBounds.Width;
+				if ( edge == DockArea.Left ) {
+					dimExt = skin.ScrollBounds.Width;
+					int00.X += dim;
+					ext1.X += dimExt;
+				} else {
+					dimExt = skin.ScrollBounds.Left;
+				}
+				int00.Width -= dim;
+				ext1.Width -= dimExt;
+				return;
+			}
+			dim = bMaskExternal ? skin.Spacing : skin.ValueBounds.Height;
+			if ( edge == DockArea.Top ) {
+				dimExt = skin.ScrollBounds.Height;
+				int00.Y += dim;
+				ext1.Y += dimExt;
+			} else {
+				dimExt = skin.ScrollBounds.Top;
+			}
+			int00.Height -= dim;
+			ext1.Height -= dimExt;
+		}
+
+		void FrameUpdate( ref Rectangle r ) {
+			pf.IAdornment inner = element.Adornment;
+			if ( inner != null ) {
+				Rectangle ext = r;
+				inner.RecalcLayout( pf.AdornmentItem.Background, ref r, ref ext, 0 );
+				return;
+			}
+			r = element.ComputeInnerRect( ref r, ref skin.ShadowBounds );
+		}
+	}
+}
