@@ -47,10 +47,10 @@ namespace DravoTec.WinForms.Adornments
       /// </summary>
       internal static Rectangle ReadRectangle(AdornmentSource source)
       {
-         int x = source.a();
-         int y = source.a();
-         int width = source.a();
-         int height = source.a();
+         int x = source.ReadInt32();
+         int y = source.ReadInt32();
+         int width = source.ReadInt32();
+         int height = source.ReadInt32();
          return new Rectangle(x, y, width, height);
       }
       /// <summary>
@@ -69,12 +69,11 @@ namespace DravoTec.WinForms.Adornments
          });
          int alpha;
          int index;
-         // Three parts leave alpha at zero, so "255,0,0" yields a fully transparent red rather
-         // than an opaque one.
+         // Three parts give an opaque colour.
          if (parts.Length == 3)
          {
             index = 0;
-            alpha = 0;
+            alpha = 255;
          }
          else if (parts.Length == 4)
          {
@@ -96,12 +95,12 @@ namespace DravoTec.WinForms.Adornments
          return AdornmentPainter.ParseColor(source.b());
       }
       /// <summary>
-      /// Reads a count, then five integers per entry: kind first, then a, b, c, d. A count of zero
+      /// Reads a count, then five integers per entry: kind first, then width, right, height, bottom. A count of zero
       /// yields null, not an empty array.
       /// </summary>
       internal static BorderMetrics[] ReadSegments(AdornmentSource source)
       {
-         int count = source.a();
+         int count = source.ReadInt32();
          if (count == 0)
          {
             return null;
@@ -109,11 +108,11 @@ namespace DravoTec.WinForms.Adornments
          BorderMetrics[] array = new BorderMetrics[count];
          for (int index = 0; index < count; index++)
          {
-            array[index].e = (SegmentKind)source.a();
-            array[index].a = source.a();
-            array[index].b = source.a();
-            array[index].c = source.a();
-            array[index].d = source.a();
+            array[index].flags = (SegmentKind)source.ReadInt32();
+            array[index].width = source.ReadInt32();
+            array[index].right = source.ReadInt32();
+            array[index].height = source.ReadInt32();
+            array[index].bottom = source.ReadInt32();
          }
          return array;
       }
@@ -140,7 +139,7 @@ namespace DravoTec.WinForms.Adornments
             // extension.
             path = source.a((string)null, name, ".txt", ResourceLocator.ResourceAssembly);
          }
-         if (!source.c(path))
+         if (!source.HasResource(path))
          {
             return;
          }
@@ -173,14 +172,14 @@ namespace DravoTec.WinForms.Adornments
          this.IconBounds = AdornmentPainter.ReadRectangle(source);
          // CornerRadius lies between the icon and value rectangles in the stream, not beside the
          // bounds it belongs with.
-         this.CornerRadius = source.a();
+         this.CornerRadius = source.ReadInt32();
          this.ValueBounds = AdornmentPainter.ReadRectangle(source);
-         this.Spacing = source.a();
+         this.Spacing = source.ReadInt32();
          this.ClientBounds = AdornmentPainter.ReadRectangle(source);
          this.ScrollBounds = AdornmentPainter.ReadRectangle(source);
          this.Edges = AdornmentPainter.ReadSegments(source);
          this.ShadowBounds = AdornmentPainter.ReadRectangle(source);
-         int count = source.a();
+         int count = source.ReadInt32();
          // A zero count leaves Items at its previous value, normally null.
          if (count != 0)
          {
@@ -202,7 +201,7 @@ namespace DravoTec.WinForms.Adornments
          }
          this.ReadExtra(source);
          // Closes the source opened by c(path); it runs only when the open succeeded.
-         source.c();
+         source.Close();
       }
       protected virtual void ReadExtra(AdornmentSource source)
       {
@@ -215,14 +214,14 @@ namespace DravoTec.WinForms.Adornments
       {
          PainterFlags painterFlags = 0;
          resolvedPath = null;
-         if (source.c(path))
+         if (source.HasResource(path))
          {
             painterFlags = (PainterFlags)AdornmentPainter.ReadEnum(source, typeof(PainterFlags));
             if ((painterFlags & PainterFlags.InternalRectObj) != 0)
             {
                source.b();
             }
-            source.c();
+            source.Close();
          }
          return painterFlags;
       }

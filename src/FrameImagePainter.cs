@@ -28,8 +28,8 @@ namespace DravoTec.WinForms.Adornments
 
 		public override void Draw(IGraphicsEx gx, BorderSlot slot, ref Rectangle rect)
 		{
-			ImageSlice colorData = startImages.GetSlice(slot);
-			ImageSlice transData = endImages.GetSlice(slot);
+			ImageSlice colorData = startImages[slot];
+			ImageSlice transData = endImages[slot];
 			// The mask is always drawn first with the shadow attributes, and the colour slice is
 			// laid over it only when one exists.
 			gx.DrawImage(transData.Image, rect, transData.Bounds.X, transData.Bounds.Y,
@@ -43,8 +43,8 @@ namespace DravoTec.WinForms.Adornments
 
 		public override void Draw(IGraphicsEx gx, BorderSlot slot, ref Rectangle rect, int cornerLength, bool horizontal)
 		{
-			ImageSlice colorData = startImages.GetSlice(slot);
-			ImageSlice transData = endImages.GetSlice(slot);
+			ImageSlice colorData = startImages[slot];
+			ImageSlice transData = endImages[slot];
 
 			Rectangle clrRect = colorData.Bounds;
 			Rectangle transRect = transData.Bounds;
@@ -188,7 +188,7 @@ namespace DravoTec.WinForms.Adornments
 		/// </summary>
 		private void DrawCorner(IGraphicsEx gx, BorderSlot slot, Point location, ImageAttributes att)
 		{
-			ImageSlice clrData = endImages.GetSlice(slot);
+			ImageSlice clrData = endImages[slot];
 			Rectangle clrRect = clrData.Bounds;
 
 			if ((slot & BorderSlot.Right) != 0) location.X -= clrRect.Width;
@@ -237,18 +237,19 @@ namespace DravoTec.WinForms.Adornments
 		public override Size MeasureSlot(BorderSlot slot)
 		{
 			// Falls back to the mask atlas when the colour atlas is empty.
-			BorderImageAtlas arr = startImages.IsEmpty() ? endImages : startImages;
+			BorderImageAtlas arr = startImages.IsEmpty ? endImages : startImages;
 
-			if (slot != 0)
+			// A slot with an index is measured itself; a side group alone goes to the switch.
+			if (((int) slot & 31) != 0)
 			{
-				ImageSlice clrData = arr.GetSlice(slot);
+				ImageSlice clrData = arr[slot];
 
 				if (clrData.Image == null)
 				{
 					// A slot with no colour image is measured from the mask atlas instead.
-					return endImages.GetSlice(slot).Bounds.Size;
+					return endImages[slot].Bounds.Size;
 				}
-				return arr.GetSlice(slot).Bounds.Size;
+				return arr[slot].Bounds.Size;
 			}
 
 			BorderSlot elem0, elem1;
@@ -256,24 +257,24 @@ namespace DravoTec.WinForms.Adornments
 			switch (slot)
 			{
 				case BorderSlot.Top:
-					elem0 = BorderSlot.TopLeft;
-					elem1 = BorderSlot.TopRight;
+					elem0 = BorderSlot.CornerLT;
+					elem1 = BorderSlot.CornerRT;
 					break;
 				case BorderSlot.Middle:
-					elem0 = BorderSlot.MiddleStart;
-					elem1 = BorderSlot.MiddleEnd;
+					elem0 = BorderSlot.BorderL;
+					elem1 = BorderSlot.BorderR;
 					break;
 				case BorderSlot.Bottom:
-					elem0 = BorderSlot.BottomLeft;
-					elem1 = BorderSlot.BottomRight;
+					elem0 = BorderSlot.CornerLB;
+					elem1 = BorderSlot.CornerRB;
 					break;
 				case BorderSlot.Left:
-					elem0 = BorderSlot.TopLeft;
-					elem1 = BorderSlot.BottomLeft;
+					elem0 = BorderSlot.CornerLT;
+					elem1 = BorderSlot.CornerLB;
 					break;
 				case BorderSlot.Right:
-					elem0 = BorderSlot.TopRight;
-					elem1 = BorderSlot.BottomRight;
+					elem0 = BorderSlot.CornerRT;
+					elem1 = BorderSlot.CornerRB;
 					break;
 				default:
 					return new Size(0, 0);
@@ -281,8 +282,8 @@ namespace DravoTec.WinForms.Adornments
 
 			// A side's thickness is the larger of its two end pieces, so a taller corner is never
 			// clipped.
-			Size clrSize = arr.GetSlice(elem0).Bounds.Size;
-			Size transSize = arr.GetSlice(elem1).Bounds.Size;
+			Size clrSize = arr[elem0].Bounds.Size;
+			Size transSize = arr[elem1].Bounds.Size;
 			return new Size(Math.Max(clrSize.Width, transSize.Width),
 				Math.Max(clrSize.Height, transSize.Height));
 		}

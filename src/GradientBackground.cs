@@ -98,7 +98,7 @@ namespace DravoTec.WinForms.Adornments {
          // painted and the call still reports VALID.
          if (area.Width   == 0 ||
              area.Height  == 0) {
-            return AdornmentFlags.VALID;
+            return AdornmentFlags.Handled;
          }
 
          // Three or more colors use a ColorBlend; with two or fewer, only the from and to colors
@@ -251,7 +251,7 @@ namespace DravoTec.WinForms.Adornments {
          }
 
          if (br == null) {
-            return AdornmentFlags.VALID;
+            return AdornmentFlags.Handled;
          }
 
          // A path gradient paints only inside its ellipse, so r is first filled with the edge
@@ -267,14 +267,14 @@ namespace DravoTec.WinForms.Adornments {
          g.FillRectangle(br, r);
          br.Dispose();
 
-         return AdornmentFlags.VALID;
+         return AdornmentFlags.Handled;
       }
 
       void IAdornment.GetInternalOffset      (IAdornment ad, DockArea dockArea, out int w, out int h) {
          w = h = 0;
       }
 
-      AdornmentFlags IAdornment.Flags       { get { return AdornmentFlags.NONE; } }
+      AdornmentFlags IAdornment.Flags       { get { return AdornmentFlags.None; } }
 
       IAdornmentHost IAdornment.Host {
          get { return host; }

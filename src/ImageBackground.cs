@@ -151,6 +151,8 @@ namespace DravoTec.WinForms.Adornments
             GraphicsEx igx = new GraphicsEx(g);
             AdornmentInfo ai = new AdornmentInfo();
             ai.clrExternal = clrExternal;
+            ai.clrBack = clrExternal;
+            ai.host = host;
             PaintInfo pi = new PaintInfo();
             pi.adornment = this;
             pi.gx = igx;
@@ -183,9 +185,9 @@ namespace DravoTec.WinForms.Adornments
             Point ptOffset = ai.ptOffset;
             // In low resolution painting the image is moved back by the scroll offset; high
             // resolution painting of anything but the chart draws into r itself.
-            if ((pi.paintBar & PaintBar.HighRes) == 0)
+            if ((pi.paintBar & PaintBarFlags.HighRes) == 0)
                 rectImage.Offset(-ptOffset.X, -ptOffset.Y);
-            else if ((pi.paintBar & PaintBar.Chart) == 0)
+            else if ((pi.paintBar & PaintBarFlags.Chart) == 0)
                 rectImage = r;
 
             Size dimImage = image.Size;
@@ -224,7 +226,7 @@ namespace DravoTec.WinForms.Adornments
                     bk = RecalcDrawing(dimImage, ptOffset, r, r.X, r.Y);
                     // When painting the chart at normal resolution the crop starts at r's position
                     // and not at the offset.
-                    if ((pi.paintBar & PaintBar.Chart) != 0 && (pi.paintBar & PaintBar.HighRes) == 0)
+                    if ((pi.paintBar & PaintBarFlags.Chart) != 0 && (pi.paintBar & PaintBarFlags.HighRes) == 0)
                         bk.Location = r.Location;
                     gx.DrawImage(image, r.X, r.Y, bk);
                     break;
@@ -235,7 +237,7 @@ namespace DravoTec.WinForms.Adornments
                         this.FillRectangle(gx, r, clrBack);
 
                     Point ptCaret = r.Location;
-                    if ((pi.paintBar & PaintBar.HighRes) == 0)
+                    if ((pi.paintBar & PaintBarFlags.HighRes) == 0)
                         ptCaret.Offset(ptOffset);
 
                     // Starts the tiling at the image phase that matches ptCaret, so adjacent areas
@@ -358,7 +360,7 @@ namespace DravoTec.WinForms.Adornments
 
         [DefaultValue(ImageMode.Stretch)]
         [NotifyParentProperty(true)]
-        [SfxDescription("ImageBackground.Mode")]
+        [EldevexDescription("ImageBackground.Mode")]
         public ImageMode Mode
         {
             get
@@ -375,7 +377,7 @@ namespace DravoTec.WinForms.Adornments
 
         [DefaultValue(null)]
         [NotifyParentProperty(true)]
-        [SfxDescription("ImageBackground.Image")]
+        [EldevexDescription("ImageBackground.Image")]
         public Image Image
         {
             get
@@ -393,7 +395,7 @@ namespace DravoTec.WinForms.Adornments
             }
         }
 
-        [SfxDescription("ImageBackground.BackColor")]
+        [EldevexDescription("ImageBackground.BackColor")]
         [NotifyParentProperty(true)]
         public Color BackColor
         {

@@ -86,7 +86,7 @@ namespace DravoTec.WinForms.Adornments {
 			// Set runs with paint false because no element or skin exists yet to release.
 			this.Set( type, false );
 			if ( !color.IsEmpty ) {
-				this.element.EffectiveColor( color );
+				this.element.EffectiveColor = color;
 			}
 		}
 		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/constructor[@name=".ctor4"]/*'/>
@@ -189,13 +189,13 @@ namespace DravoTec.WinForms.Adornments {
 
 		/// <summary>
 		/// Paints one horizontal run: a left corner, a stretched center, then a right corner. Slots
-		/// carrying flag c are bottom slots and are aligned upward from m.a, but never above m.q.
+		/// carrying the Bottom flag and are aligned upward from m.a, but never above m.q.
 		/// </summary>
 		void PaintEdge( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo m, BorderSlot slotLt, BorderSlot slotCtr, BorderSlot slotRt, out int heightLt, out int heightRt ) {
 			Size maskLt = element.MeasureSlot( slotLt ),
 				maskCtr = element.MeasureSlot( slotCtr ),
 				maskRt = element.MeasureSlot( slotRt );
-			bool bBottom = ( slotLt & BorderSlot.c ) != 0;
+			bool bBottom = ( slotLt & BorderSlot.Bottom ) != 0;
 			int dx = maskLt.Width, dy = maskLt.Height;
 			int top = m.a;
 			Rectangle r01 = new Rectangle( r.Left, top, dx, dy );
@@ -267,10 +267,10 @@ namespace DravoTec.WinForms.Adornments {
 			if ( r.Height <= 0 ) {
 				return mask.Height;
 			}
-			int margin = slot == BorderSlot.ao ? skin.MarginBounds.Left : skin.MarginBounds.Width;
-			// Right-hand slots (flag g) are passed r.X as the outer right edge, so the strip moves
+			int margin = slot == BorderSlot.BorderL ? skin.MarginBounds.Left : skin.MarginBounds.Width;
+			// Right-hand slots are passed r.X as the outer right edge, so the strip moves
 			// left by its own width.
-			if ( ( slot & BorderSlot.g ) != 0 ) {
+			if ( ( slot & BorderSlot.Right ) != 0 ) {
 				r.X -= mask.Width;
 			}
 			r.Width = mask.Width;
@@ -312,11 +312,11 @@ namespace DravoTec.WinForms.Adornments {
 		[ System.ComponentModel.NotifyParentProperty( true ) ]
 		public Color Color {
 			get {
-				return element.EffectiveColor( );
+				return element.EffectiveColor;
 			}
 			// Marks the host dirty without a relayout; a color change does not alter geometry.
 			set {
-				element.EffectiveColor( value );
+				element.EffectiveColor = value;
 				if ( host != null ) {
 					host.OnAdornmentDirty( false, false );
 				}
@@ -457,7 +457,7 @@ namespace DravoTec.WinForms.Adornments {
 		void pf.IAdornment.GetInternalOffset( pf.IAdornment innerElement, DockArea edge, out int pos, out int size ) {
 			// Vertical-ish edges use the icon bounds' top and height, and the rest use its left
 			// and width.
-			if ( AdornmentHelper.a( edge ) ) {
+			if ( AdornmentHelper.IsVertical( edge ) ) {
 				pos = skin.IconBounds.Top;
 				size = skin.IconBounds.Height;
 				return;
@@ -593,13 +593,13 @@ namespace DravoTec.WinForms.Adornments {
 				// When the back styles differ, a translucent back first gets info's own back, then
 				// any nonzero alpha gets pi's back.
 				if ( info.adornmentBack == pi.adornmentBack ) {
-					AdornmentHelper.a( ref pi, ref t, pi.adornmentBack, info.clrBack );
+					AdornmentHelper.PaintRectangle( ref pi, ref t, pi.adornmentBack, info.clrBack );
 				} else {
 					if ( info.clrBack.A != 255 ) {
-						AdornmentHelper.a( ref pi, ref t, info.adornmentBack, info.clrBack );
+						AdornmentHelper.PaintRectangle( ref pi, ref t, info.adornmentBack, info.clrBack );
 					}
 					if ( info.clrBack.A != 0 ) {
-						AdornmentHelper.a( ref pi, ref t, pi.adornmentBack, info.clrBack );
+						AdornmentHelper.PaintRectangle( ref pi, ref t, pi.adornmentBack, info.clrBack );
 					}
 				}
 			}
@@ -610,14 +610,14 @@ namespace DravoTec.WinForms.Adornments {
 			c.a = r.Top;
 			c.l = info.clrBack;
 			c.m = info.clrExternal;
-			c.c = BorderSlot.al;
-			c.d = BorderSlot.am;
-			c.e = BorderSlot.an;
-			c.f = BorderSlot.aq;
-			c.g = BorderSlot.ar;
-			c.h = BorderSlot.@as;
-			c.i = BorderSlot.ao;
-			c.j = BorderSlot.ap;
+			c.c = BorderSlot.CornerLT;
+			c.d = BorderSlot.BorderT;
+			c.e = BorderSlot.CornerRT;
+			c.f = BorderSlot.CornerLB;
+			c.g = BorderSlot.BorderB;
+			c.h = BorderSlot.CornerRB;
+			c.i = BorderSlot.BorderL;
+			c.j = BorderSlot.BorderR;
 			this.PaintFrame( ref pi, ref r, ref c );
 			if ( bItems && info.host != null && skin.Items != null ) {
 				AdornmentElementDrawer[] infoItems = skin.Items;
@@ -636,7 +636,7 @@ namespace DravoTec.WinForms.Adornments {
 			if ( ( skin.Flags & PainterFlags.MaskExternal ) != 0 ) {
 				int dim, pos;
 				Rectangle strip;
-				if ( AdornmentHelper.a( edge ) ) {
+				if ( AdornmentHelper.IsVertical( edge ) ) {
 					dim = skin.CornerRadius;
 					int00.Width -= dim;
 					if ( edge == DockArea.Left ) {
@@ -657,7 +657,7 @@ namespace DravoTec.WinForms.Adornments {
 					}
 					strip = new Rectangle( int00.X, pos, int00.Width, dim );
 				}
-				AdornmentHelper.a( ref pi, ref strip, null, ai.clrExternal );
+				AdornmentHelper.PaintRectangle( ref pi, ref strip, null, ai.clrExternal );
 				this.DrawBackground( ref ai, ref pi, ref int00, false );
 				return;
 			}
@@ -665,7 +665,7 @@ namespace DravoTec.WinForms.Adornments {
 			// by it plus the scroll bounds, so the next docked element gets the remainder.
 			Rectangle ext1 = ai.rBack;
 			int adj;
-			if ( AdornmentHelper.a( edge ) ) {
+			if ( AdornmentHelper.IsVertical( edge ) ) {
 				if ( edge == DockArea.Right ) {
 					ext1.Width = ext1.Right - int00.Right + int00.Width - skin.ClientBounds.Width;
 					ext1.X = ai.rBack.Right - ext1.Width;
@@ -701,12 +701,12 @@ namespace DravoTec.WinForms.Adornments {
 				ai.rBack.Height -= adj;
 			}
 			if ( !ai.bNoBack ) {
-				AdornmentHelper.a( ref pi, ref ext1, pi.adornmentBack, ai.clrBack );
+				AdornmentHelper.PaintRectangle( ref pi, ref ext1, pi.adornmentBack, ai.clrBack );
 			}
 			// Draws the dock frame as two caps and a stretched middle, then removes the icon or
 			// value bounds from int00.
 			ext1 = int00;
-			if ( AdornmentHelper.a( edge ) ) {
+			if ( AdornmentHelper.IsVertical( edge ) ) {
 				if ( !ai.bNoAdornment ) {
 					Size szTop = element.MeasureSlot( BorderSlot.at ),
 						szBottom = element.MeasureSlot( BorderSlot.av );
@@ -771,7 +771,7 @@ namespace DravoTec.WinForms.Adornments {
 			pf.IAdornment inner = element.Adornment;
 			if ( inner != null ) {
 				Color clrTmp = ai.clrExternal;
-				ai.clrExternal = element.EffectiveColor( );
+				ai.clrExternal = element.EffectiveColor;
 				inner.Draw( pf.AdornmentItem.Background, pi.gx, ref r, ref ai, ref pi );
 				ai.clrExternal = clrTmp;
 				return;
@@ -836,7 +836,7 @@ namespace DravoTec.WinForms.Adornments {
 			if ( bMaskExternal ) {
 				element.TryGetContentRect( ref int00, true, skin );
 			}
-			if ( AdornmentHelper.a( edge ) ) {
+			if ( AdornmentHelper.IsVertical( edge ) ) {
 				dim = bMaskExternal ? skin.CornerRadius : skin.IconBounds.Width;
 				if ( edge == DockArea.Left ) {
 					dimExt = skin.ScrollBounds.Width;

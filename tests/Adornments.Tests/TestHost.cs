@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Drawing;
+using DravoTec.WinForms.Internal;
+
+namespace Adornments.Tests
+{
+	/// <summary>
+	/// Plays the chart: the host, its ambient colours, and a record of what the adornments ask of it.
+	/// </summary>
+	class TestHost : IAdornmentHost, IFrameAmbient, IAmbientDisplay
+	{
+		public Dictionary<ElementColor, Color> Colors = new Dictionary<ElementColor, Color>();
+		public List<Rectangle> Drawn = new List<Rectangle>();
+		public int Dirty, ElementInfoCalls;
+		public ElementColor LastElementColor;
+
+		public IFrameAmbient FrameAmbient { get { return this; } }
+		public void OnAdornmentDirty(bool layout, bool frame) { Dirty++; }
+		public void SetElementInfo(AdornmentElement element, ElementColor color) { ElementInfoCalls++; LastElementColor = color; }
+
+		public void DrawElement(IGraphicsEx gx, AdornmentElement element, ref Rectangle r)
+		{
+			if (gx != null)
+				Drawn.Add(r);
+		}
+
+		public Color GetElementColor(ElementColor element)
+		{
+			Color c;
+			return Colors.TryGetValue(element, out c) ? c : Color.Black;
+		}
+	}
+
+	static class Pixels
+	{
+		public static Bitmap Canvas(int width, int height, Color fill)
+		{
+			Bitmap bmp = new Bitmap(width, height);
+			using (Graphics g = Graphics.FromImage(bmp))
+				g.Clear(fill);
+			return bmp;
+		}
+
+		public static Color Gray(int v) { return Color.FromArgb(v, v, v); }
+
+		public static int At(Bitmap bmp, int x, int y) { return bmp.GetPixel(x, y).ToArgb(); }
+	}
+}
