@@ -22,6 +22,30 @@ static class Program
 			if (type != SimpleBorderType.Color)
 				cells.Add((g, r) => new SimpleBorder(type, Color.SteelBlue).Draw(g, r, Color.Gray));
 
+		foreach (GradientType type in Enum.GetValues(typeof(GradientType)))
+		{
+			GradientBackground gradient = new GradientBackground(type);
+			gradient.ColorFrom = Color.Navy;
+			gradient.ColorTo = Color.LightSkyBlue;
+			gradient.EffectArea = 100;
+			cells.Add((g, r) => gradient.Draw(g, r, Color.White));
+		}
+		// A small image of its own: a disc on a checkerboard.
+		Bitmap picture = new Bitmap(40, 40);
+		using (Graphics g = Graphics.FromImage(picture))
+		{
+			g.Clear(Color.Wheat);
+			for (int n = 0; n < 4; n++)
+				g.FillRectangle(Brushes.Peru, n % 2 * 20, n / 2 * 20, n % 3 == 0 ? 20 : 0, 20);
+			g.FillEllipse(Brushes.DarkRed, 8, 8, 24, 24);
+		}
+		foreach (ImageMode mode in new[] { ImageMode.Stretch, ImageMode.Tile, ImageMode.Center, ImageMode.Watermark })
+		{
+			ImageBackground image = new ImageBackground(picture);
+			image.Mode = mode;
+			cells.Add((g, r) => image.Draw(g, r, Color.Honeydew));
+		}
+
 		int rows = (cells.Count + Columns - 1) / Columns;
 		using (Bitmap bmp = new Bitmap(Columns * (Cell + Pad) + Pad, rows * (Cell + Pad) + Pad))
 		using (Graphics g = Graphics.FromImage(bmp))
