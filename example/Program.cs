@@ -46,6 +46,9 @@ static class Program
 			cells.Add((g, r) => image.Draw(g, r, Color.Honeydew));
 		}
 
+		foreach (ImageBorderType type in new[] { ImageBorderType.RoundedShadow, ImageBorderType.Arch, ImageBorderType.SolidFrame })
+			cells.Add((g, r) => new ImageBorder(type, Color.SeaGreen).Draw(g, r, Color.Goldenrod));
+
 		int rows = (cells.Count + Columns - 1) / Columns;
 		using (Bitmap bmp = new Bitmap(Columns * (Cell + Pad) + Pad, rows * (Cell + Pad) + Pad))
 		using (Graphics g = Graphics.FromImage(bmp))

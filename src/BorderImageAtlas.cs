@@ -131,9 +131,9 @@ namespace DravoTec.WinForms.Adornments
 
 			while (true)
 			{
-				for (int i = 0; i < w; i++)
+				for (int i = 0; i < w && x + i < target.Width; i++)
 				{
-					for (int j = 0; j < h; j++)
+					for (int j = 0; j < h && y + j < target.Height; j++)
 					{
 						Color c = source.GetPixel (i + dx, j + dy);
 

@@ -62,10 +62,17 @@ namespace DravoTec.WinForms.Internal
             graphics.DrawImage(image, new Rectangle(x, y, source.Width, source.Height), source, GraphicsUnit.Pixel);
       }
 
+      /// <summary>
+      /// Clipped to dest: with a tiling wrap mode libgdiplus paints the image past it.
+      /// </summary>
       public void DrawImage(Image image, Rectangle dest, int x, int y, int width, int height, GraphicsUnit unit, ImageAttributes attributes)
       {
-         if (image != null)
-            graphics.DrawImage(image, dest, x, y, width, height, unit, attributes);
+         if (image == null)
+            return;
+         GraphicsState state = graphics.Save();
+         graphics.SetClip(dest, CombineMode.Intersect);
+         graphics.DrawImage(image, dest, x, y, width, height, unit, attributes);
+         graphics.Restore(state);
       }
 
       public void FillRectangle(Brush brush, Rectangle r)
