@@ -131,6 +131,7 @@ namespace DravoTec.WinForms.Adornments
 				switch (adornmentItem)
 				{
 					case AdornmentItem.None:
+					case AdornmentItem.Background:
 						SimpleBorderCore.DrawEdge(gx, ref rcClientRect, type, flags, clr, false);
 						break;
 

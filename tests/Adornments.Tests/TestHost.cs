@@ -11,7 +11,7 @@ namespace Adornments.Tests
 	{
 		public Dictionary<ElementColor, Color> Colors = new Dictionary<ElementColor, Color>();
 		public List<Rectangle> Drawn = new List<Rectangle>();
-		public int Dirty, ElementInfoCalls;
+		public int Dirty, ElementInfoCalls, Registered;
 		public ElementColor LastElementColor;
 
 		public IFrameAmbient FrameAmbient { get { return this; } }
@@ -22,6 +22,8 @@ namespace Adornments.Tests
 		{
 			if (gx != null)
 				Drawn.Add(r);
+			else
+				Registered++;
 		}
 
 		public Color GetElementColor(ElementColor element)

@@ -63,16 +63,31 @@ namespace DravoTec.WinForms.Internal
       }
 
       /// <summary>
-      /// Clipped to dest: with a tiling wrap mode libgdiplus paints the image past it.
+      /// libgdiplus scales a part of an image wrongly, and with a tiling wrap mode paints past
+      /// dest: a part to be scaled is scaled here first (nearest pixel), and the draw is clipped.
       /// </summary>
       public void DrawImage(Image image, Rectangle dest, int x, int y, int width, int height, GraphicsUnit unit, ImageAttributes attributes)
       {
-         if (image == null)
+         if (image == null || dest.Width <= 0 || dest.Height <= 0)
             return;
+         Bitmap source = image as Bitmap, scaled = null;
+         if (source != null && (dest.Width != width || dest.Height != height) && width > 0 && height > 0)
+         {
+            scaled = new Bitmap(dest.Width, dest.Height);
+            for (int i = 0; i < dest.Width; i++)
+               for (int j = 0; j < dest.Height; j++)
+                  scaled.SetPixel(i, j, source.GetPixel(x + i * width / dest.Width, y + j * height / dest.Height));
+            image = scaled;
+            x = y = 0;
+            width = dest.Width;
+            height = dest.Height;
+         }
          GraphicsState state = graphics.Save();
          graphics.SetClip(dest, CombineMode.Intersect);
          graphics.DrawImage(image, dest, x, y, width, height, unit, attributes);
          graphics.Restore(state);
+         if (scaled != null)
+            scaled.Dispose();
       }
 
       public void FillRectangle(Brush brush, Rectangle r)
