@@ -117,6 +117,19 @@ namespace DravoTec.WinForms.Adornments
 		}
 
 		/// <summary>
+		/// Disposes the atlas's own strip and tiles; a stock set's strip stays for the other skins.
+		/// </summary>
+		public void Dispose()
+		{
+			if (bitmaps != null)
+				foreach (Bitmap bitmap in bitmaps)
+					if (bitmap != null && bitmap != maskLow && bitmap != maskHigh)
+						bitmap.Dispose();
+			if (maskLow != null)
+				maskLow.Dispose();
+		}
+
+		/// <summary>
 		/// Repeats the source rectangle along one axis until the target's width or height is
 		/// reached; the last copy may be cut off.
 		/// </summary>

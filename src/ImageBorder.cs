@@ -108,9 +108,9 @@ namespace DravoTec.WinForms.Adornments {
 				);
 				res.Dispose( );
 			}
-			// Only ".resources" files produce a skin; any other extension ends in the exception
-			// below, leaving the object unusable.
-			if ( skin != null ) {
+			// Only ".resources" files with a layout produce a skin; any other file ends in the
+			// exception below, leaving the object unusable.
+			if ( skin != null && ( ( StockBorderAdornment )skin ).BorderImages != null ) {
 				element = skin.GetLayout( );
 				this.skin = skin;
 				return;

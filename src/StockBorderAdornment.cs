@@ -110,6 +110,10 @@ namespace DravoTec.WinForms.Adornments
 
 		public override void Dispose()
 		{
+			if (BorderImages != null)
+				BorderImages.Dispose();
+			if (MaskImages != null)
+				MaskImages.Dispose();
 		}
 
 		void IDisposable.Dispose()
