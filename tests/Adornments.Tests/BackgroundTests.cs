@@ -169,9 +169,17 @@ namespace Adornments.Tests
 			}
 			using (Bitmap bmp = Canvas(4, 4, Color.White))
 			{
+				ImageBackground hosted = new ImageBackground();
+				TestHost host = new TestHost();
+				host.Colors[ElementColor.WhiteBackground] = Color.Cyan;
+				((IAdornment) hosted).Host = host;
 				using (Graphics g = Graphics.FromImage(bmp))
-					new ImageBackground().Draw(g, new Rectangle(0, 0, 4, 4), Color.Yellow);
-				Assert.Equal(Color.Yellow.ToArgb(), At(bmp, 2, 2));
+				{
+					new ImageBackground().Draw(g, new Rectangle(0, 0, 2, 4), Color.Yellow);
+					hosted.Draw(g, new Rectangle(2, 0, 2, 4), Color.Empty);
+				}
+				Assert.Equal(Color.Yellow.ToArgb(), At(bmp, 1, 2));
+				Assert.Equal(Color.Cyan.ToArgb(), At(bmp, 3, 2));
 			}
 		}
 
