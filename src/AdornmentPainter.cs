@@ -95,8 +95,8 @@ namespace DravoTec.WinForms.Adornments
          return AdornmentPainter.ParseColor(source.b());
       }
       /// <summary>
-      /// Reads a count, then five integers per entry: kind first, then width, right, height, bottom. A count of zero
-      /// yields null, not an empty array.
+      /// Reads a count, then five integers per entry: kind first, then width, right, height and
+      /// bottom. A count of zero yields null, not an empty array.
       /// </summary>
       internal static BorderMetrics[] ReadSegments(AdornmentSource source)
       {

@@ -189,7 +189,7 @@ namespace DravoTec.WinForms.Adornments {
 
 		/// <summary>
 		/// Paints one horizontal run: a left corner, a stretched center, then a right corner. Slots
-		/// carrying the Bottom flag and are aligned upward from m.a, but never above m.q.
+		/// carrying the Bottom flag are aligned upward from m.a, but never above m.q.
 		/// </summary>
 		void PaintEdge( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo m, BorderSlot slotLt, BorderSlot slotCtr, BorderSlot slotRt, out int heightLt, out int heightRt ) {
 			Size maskLt = element.MeasureSlot( slotLt ),

@@ -110,10 +110,8 @@ namespace DravoTec.WinForms.Adornments
 
 		public override void Dispose()
 		{
-			if (BorderImages != null)
-				BorderImages.Dispose();
-			if (MaskImages != null)
-				MaskImages.Dispose();
+			BorderImages.Dispose();
+			MaskImages.Dispose();
 		}
 
 		void IDisposable.Dispose()
