@@ -95,17 +95,12 @@ namespace Adornments.Tests
 			Rectangle r = new Rectangle(0, 0, 200, 10), inner = new Rectangle(0, 0, 100, 10);
 			back.RecalcLayout(AdornmentItem.Background, ref r, ref inner, 0);
 			using (Bitmap bmp = Canvas(200, 10, Color.Red))
-			using (Graphics g = Graphics.FromImage(bmp))
 			{
-				PaintInfo pi = new PaintInfo();
-				pi.gx = new GraphicsEx(g);
-				pi.paintBar = PaintBarFlags.AbsoluteCoords | PaintBarFlags.InnerRect;
 				AdornmentInfo info = new AdornmentInfo();
-				back.Draw(AdornmentItem.Background, pi.gx, ref r, ref info, ref pi);
+				Paint(back, AdornmentItem.Background, bmp, r, ref info, null, PaintBarFlags.AbsoluteCoords | PaintBarFlags.InnerRect);
 				Assert.InRange(bmp.GetPixel(50, 5).G, 100, 160);
 
-				pi.paintBar = PaintBarFlags.AbsoluteCoords;
-				back.Draw(AdornmentItem.Background, pi.gx, ref r, ref info, ref pi);
+				Paint(back, AdornmentItem.Background, bmp, r, ref info, null, PaintBarFlags.AbsoluteCoords);
 				Assert.InRange(bmp.GetPixel(50, 5).G, 40, 90);
 			}
 		}
@@ -137,15 +132,10 @@ namespace Adornments.Tests
 		static Bitmap Draw(ImageBackground back, Rectangle r, Point offset, int size = 20)
 		{
 			Bitmap bmp = Canvas(size, size, Color.White);
-			using (Graphics g = Graphics.FromImage(bmp))
-			{
-				PaintInfo pi = new PaintInfo();
-				pi.gx = new GraphicsEx(g);
-				AdornmentInfo info = new AdornmentInfo();
-				info.clrBack = Color.Blue;
-				info.ptOffset = offset;
-				((IAdornment) back).Draw(AdornmentItem.Background, pi.gx, ref r, ref info, ref pi);
-			}
+			AdornmentInfo info = new AdornmentInfo();
+			info.clrBack = Color.Blue;
+			info.ptOffset = offset;
+			Paint(back, AdornmentItem.Background, bmp, r, ref info);
 			return bmp;
 		}
 

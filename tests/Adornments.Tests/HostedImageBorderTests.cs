@@ -19,19 +19,6 @@ namespace Adornments.Tests
 			return border;
 		}
 
-		static Rectangle Paint(IAdornment border, AdornmentItem item, Bitmap bmp, Rectangle r, ref AdornmentInfo info, PaintBarFlags paintBar = 0)
-		{
-			using (Graphics g = Graphics.FromImage(bmp))
-			{
-				PaintInfo pi = new PaintInfo();
-				pi.gx = new GraphicsEx(g);
-				pi.paintBar = paintBar;
-				pi.adornmentInfo = info;
-				border.Draw(item, pi.gx, ref r, ref info, ref pi);
-			}
-			return r;
-		}
-
 		[Fact]
 		public void Host_GetsTheColourSourceAndLendsItsAmbientColour()
 		{
@@ -178,7 +165,7 @@ namespace Adornments.Tests
 				using (Bitmap direct = Canvas(120, 100, Color.White), offscreen = Canvas(120, 100, Color.White))
 				{
 					Paint(border, AdornmentItem.Background, direct, new Rectangle(10, 10, 100, 80), ref info);
-					Paint(border, AdornmentItem.Background, offscreen, new Rectangle(10, 10, 100, 80), ref info, (PaintBarFlags) 256);
+					Paint(border, AdornmentItem.Background, offscreen, new Rectangle(10, 10, 100, 80), ref info, null, (PaintBarFlags) 256);
 					for (int x = 0; x < 120; x++)
 						for (int y = 0; y < 100; y++)
 							Assert.True(At(direct, x, y) == At(offscreen, x, y), type + " at " + x + "," + y);

@@ -133,19 +133,6 @@ namespace Adornments.Tests
 			return r;
 		}
 
-		static Rectangle Paint(IAdornment border, AdornmentItem item, Bitmap bmp, Rectangle r, DockArea dock, AdornmentInfo info, IAdornment back)
-		{
-			using (Graphics g = Graphics.FromImage(bmp))
-			{
-				PaintInfo pi = new PaintInfo();
-				pi.gx = new GraphicsEx(g);
-				pi.adornmentBack = back;
-				info.nParam = (int) dock;
-				border.Draw(item, pi.gx, ref r, ref info, ref pi);
-			}
-			return r;
-		}
-
 		[Fact]
 		public void Item_DrawsTheOppositeEdgeThenItsOwnAndMatchesTheLayout()
 		{
@@ -155,7 +142,7 @@ namespace Adornments.Tests
 			info.clrBack = Color.Blue;
 			using (Bitmap bmp = Canvas(20, 20, Color.White))
 			{
-				Rectangle client = Paint(border, AdornmentItem.Item, bmp, r, 0, info, null);
+				Rectangle client = Paint(border, AdornmentItem.Item, bmp, r, ref info);
 				Assert.Equal(Gray(75).ToArgb(), At(bmp, 0, 10));
 				Assert.Equal(Gray(133).ToArgb(), At(bmp, 2, 10));
 				Assert.Equal(Color.Blue.ToArgb(), At(bmp, 10, 10));
@@ -166,7 +153,7 @@ namespace Adornments.Tests
 			border.InternalOpposite = true;
 			using (Bitmap bmp = Canvas(20, 20, Color.White))
 			{
-				Rectangle client = Paint(border, AdornmentItem.Item, bmp, r, 0, info, null);
+				Rectangle client = Paint(border, AdornmentItem.Item, bmp, r, ref info);
 				Assert.Equal(Gray(75).ToArgb(), At(bmp, 0, 10));
 				Assert.Equal(new Rectangle(2, 2, 16, 16), client);
 				Assert.Equal(client, Layout(border, AdornmentItem.Item, r, 0));
@@ -186,9 +173,10 @@ namespace Adornments.Tests
 				AdornmentInfo info = new AdornmentInfo();
 				info.bNoBack = true;
 				info.adornmentOutside = new SimpleBorder(SimpleBorderType.Raised);
+				info.nParam = (int) dock;
 				using (Bitmap bmp = Canvas(40, 40, Color.White))
 				{
-					Rectangle client = Paint(border, AdornmentItem.Tab, bmp, r, dock, info, null);
+					Rectangle client = Paint(border, AdornmentItem.Tab, bmp, r, ref info);
 					Assert.Equal(Layout(border, AdornmentItem.Tab, r, dock), client);
 					// The strip lies on the side next to the client, lengthened under the outer border.
 					Point inside = dock == DockArea.Left ? new Point(29, 20) : dock == DockArea.Right ? new Point(10, 20)
@@ -213,7 +201,7 @@ namespace Adornments.Tests
 			info.clrBack = Color.Blue;
 			using (Bitmap bmp = Canvas(20, 20, Color.Red))
 			{
-				Paint(border, AdornmentItem.Item, bmp, r, 0, info, back);
+				Paint(border, AdornmentItem.Item, bmp, r, ref info, back);
 				Assert.True(bmp.GetPixel(2, 10).R < bmp.GetPixel(17, 10).R);
 			}
 
@@ -222,7 +210,7 @@ namespace Adornments.Tests
 			info.dockBorder = DockBorder.Client;
 			using (Bitmap bmp = Canvas(20, 20, Color.Red))
 			{
-				Paint(border, AdornmentItem.Item, bmp, r, 0, info, null);
+				Paint(border, AdornmentItem.Item, bmp, r, ref info);
 				Assert.Equal(Color.Red.ToArgb(), At(bmp, 10, 10));
 			}
 		}

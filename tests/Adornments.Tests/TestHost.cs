@@ -46,5 +46,22 @@ namespace Adornments.Tests
 		public static Color Gray(int v) { return Color.FromArgb(v, v, v); }
 
 		public static int At(Bitmap bmp, int x, int y) { return bmp.GetPixel(x, y).ToArgb(); }
+
+		/// <summary>
+		/// Draws an item through IAdornment as the chart does; returns the rectangle it leaves.
+		/// </summary>
+		public static Rectangle Paint(IAdornment adornment, AdornmentItem item, Bitmap bmp, Rectangle r, ref AdornmentInfo info, IAdornment back = null, PaintBarFlags paintBar = 0)
+		{
+			using (Graphics g = Graphics.FromImage(bmp))
+			{
+				PaintInfo pi = new PaintInfo();
+				pi.gx = new GraphicsEx(g);
+				pi.adornmentBack = back;
+				pi.paintBar = paintBar;
+				pi.adornmentInfo = info;
+				adornment.Draw(item, pi.gx, ref r, ref info, ref pi);
+			}
+			return r;
+		}
 	}
 }
