@@ -96,7 +96,8 @@ namespace DravoTec.WinForms.Adornments
 			int x = rect.Left;
 			int y = rect.Top;
 			int limit;
-			Rectangle tmpRect = new Rectangle(x, y, clrRect.Width, clrRect.Height);
+			// Tiled mask pieces take the mask slice's size; the colour pieces the colour slice's.
+			Rectangle tmpRect = new Rectangle(new Point(x, y), tileMask ? transRect.Size : clrRect.Size);
 
 			if (horizontal)
 			{

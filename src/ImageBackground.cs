@@ -325,7 +325,7 @@ namespace DravoTec.WinForms.Adornments
                         colorMatrix.Matrix33 = 0.4f;
                         imageAttributes.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
-                        gx.DrawImage(image, new Rectangle(bx, by, bk.Width, bk.Height), 0, 0, bk.Width, bk.Height, GraphicsUnit.Pixel, imageAttributes);
+                        gx.DrawImage(image, new Rectangle(bx, by, bk.Width, bk.Height), bk.X, bk.Y, bk.Width, bk.Height, GraphicsUnit.Pixel, imageAttributes);
                     }
                     break;
                 }

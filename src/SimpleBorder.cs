@@ -407,7 +407,7 @@ namespace DravoTec.WinForms.Adornments
 			set
 			{
 				m_bInternalOpposite = value;
-				if (m_Host != null) m_Host.OnAdornmentDirty(false, false);
+				if (m_Host != null) m_Host.OnAdornmentDirty(true, true);
 			}
 		}
 
@@ -426,7 +426,7 @@ namespace DravoTec.WinForms.Adornments
 				if (m_Host != null)
 				{
 					// A type change can alter the border thickness and flags, so the host is told
-					// to redo layout, unlike color or InternalOpposite changes.
+					// to redo layout, as for InternalOpposite and unlike color changes.
 					m_Host.OnAdornmentDirty(true, true);
 				}
 			}

@@ -245,6 +245,10 @@ namespace Adornments.Tests
 				Assert.InRange(c.G, 150, 156);
 				Assert.Equal(Color.White.ToArgb(), At(bmp, 0, 0));
 			}
+			// A larger image shows its centred part: pixel (0, 0) is the image's (5, 5) over white.
+			back.Image = Coded(20, 20);
+			using (Bitmap bmp = Draw(back, new Rectangle(0, 0, 10, 10), Point.Empty))
+				Assert.InRange(At2(bmp, 0, 0).R, 170, 176);
 		}
 	}
 }

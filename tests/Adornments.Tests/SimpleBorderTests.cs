@@ -150,7 +150,11 @@ namespace Adornments.Tests
 				Assert.Equal(client, Layout(border, AdornmentItem.Item, r, 0));
 			}
 
+			// It changes the edge count, so a host redoes its layout.
+			TestHost host = new TestHost();
+			((IAdornment) border).Host = host;
 			border.InternalOpposite = true;
+			Assert.True(host.LastLayout);
 			using (Bitmap bmp = Canvas(20, 20, Color.White))
 			{
 				Rectangle client = Paint(border, AdornmentItem.Item, bmp, r, ref info);

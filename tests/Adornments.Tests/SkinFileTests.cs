@@ -64,6 +64,24 @@ namespace Adornments.Tests
 			Assert.ThrowsAny<ArgumentException>(() => corner.Image.Width);
 		}
 
+		// Under MaskScale the tiled mask edges keep their own size though the skin has no colour slices.
+		[Fact]
+		public void MaskScale_TilesTheMaskEdgesWithoutColourSlices()
+		{
+			string layout = ("MaskScale, " + Layout).Replace("\n6\n6\n6\n6\n0\n0\n0\n0\n", "\n6\n6\n6\n6\n4\n4\n4\n4\n");
+			ImageBorder border = new ImageBorder(WriteSkin(layout));
+			TestHost host = new TestHost();
+			host.Colors[ElementColor.Fore] = Color.Green;
+			((IAdornment) border).Host = host;
+			using (Bitmap bmp = Canvas(120, 100, Color.White))
+			{
+				using (Graphics g = Graphics.FromImage(bmp))
+					border.Draw(g, new Rectangle(10, 10, 100, 80), Color.Blue);
+				Assert.Equal(Color.Green.ToArgb(), At(bmp, 60, 13));
+				Assert.Equal(Color.Green.ToArgb(), At(bmp, 13, 50));
+			}
+		}
+
 		[Fact]
 		public void SkinFile_OfAnotherKindOrWithoutALayoutThrows()
 		{

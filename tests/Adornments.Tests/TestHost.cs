@@ -12,10 +12,11 @@ namespace Adornments.Tests
 		public Dictionary<ElementColor, Color> Colors = new Dictionary<ElementColor, Color>();
 		public List<Rectangle> Drawn = new List<Rectangle>();
 		public int Dirty, ElementInfoCalls, Registered;
+		public bool LastLayout;
 		public ElementColor LastElementColor;
 
 		public IFrameAmbient FrameAmbient { get { return this; } }
-		public void OnAdornmentDirty(bool layout, bool frame) { Dirty++; }
+		public void OnAdornmentDirty(bool layout, bool frame) { Dirty++; LastLayout = layout; }
 		public void SetElementInfo(AdornmentElement element, ElementColor color) { ElementInfoCalls++; LastElementColor = color; }
 
 		public void DrawElement(IGraphicsEx gx, AdornmentElement element, ref Rectangle r)
