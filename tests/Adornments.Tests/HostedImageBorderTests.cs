@@ -28,10 +28,8 @@ namespace Adornments.Tests
 			Assert.Equal(1, host.ElementInfoCalls);
 			Assert.Equal((ElementColor) 0, host.LastElementColor);
 			Assert.Equal(Color.Green, border.Color);
-			using (Bitmap bmp = Canvas(120, 100, Color.White))
+			using (Bitmap bmp = ImageBorderTests.Draw(((ImageBorder) border), Color.Blue))
 			{
-				using (Graphics g = Graphics.FromImage(bmp))
-					((ImageBorder) border).Draw(g, new Rectangle(10, 10, 100, 80), Color.Blue);
 				Assert.Equal(Color.Green.ToArgb(), At(bmp, 13, 50));
 			}
 		}

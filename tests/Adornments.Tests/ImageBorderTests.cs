@@ -10,7 +10,7 @@ namespace Adornments.Tests
 {
 	public class ImageBorderTests
 	{
-		static Bitmap Draw(ImageBorder border, Color external)
+		internal static Bitmap Draw(ImageBorder border, Color external)
 		{
 			Bitmap bmp = Canvas(120, 100, Color.White);
 			using (Graphics g = Graphics.FromImage(bmp))

@@ -49,10 +49,8 @@ namespace Adornments.Tests
 			((IAdornment) border).Host = host;
 			Assert.Equal(ElementColor.Fore, host.LastElementColor);
 
-			using (Bitmap bmp = Canvas(120, 100, Color.White))
+			using (Bitmap bmp = ImageBorderTests.Draw(border, Color.Blue))
 			{
-				using (Graphics g = Graphics.FromImage(bmp))
-					border.Draw(g, new Rectangle(10, 10, 100, 80), Color.Blue);
 				Assert.Equal(Color.Blue.ToArgb(), At(bmp, 10, 50));
 				Assert.Equal(Color.Green.ToArgb(), At(bmp, 13, 50));
 				Assert.True(bmp.GetPixel(60, 17).G < 150 && bmp.GetPixel(60, 17).R < 40);
@@ -73,10 +71,8 @@ namespace Adornments.Tests
 			TestHost host = new TestHost();
 			host.Colors[ElementColor.Fore] = Color.Green;
 			((IAdornment) border).Host = host;
-			using (Bitmap bmp = Canvas(120, 100, Color.White))
+			using (Bitmap bmp = ImageBorderTests.Draw(border, Color.Blue))
 			{
-				using (Graphics g = Graphics.FromImage(bmp))
-					border.Draw(g, new Rectangle(10, 10, 100, 80), Color.Blue);
 				Assert.Equal(Color.Green.ToArgb(), At(bmp, 60, 13));
 				Assert.Equal(Color.Green.ToArgb(), At(bmp, 13, 50));
 			}
