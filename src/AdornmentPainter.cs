@@ -92,7 +92,7 @@ namespace DravoTec.WinForms.Adornments
       }
       internal static Color ReadColor(AdornmentSource source)
       {
-         return AdornmentPainter.ParseColor(source.b());
+         return AdornmentPainter.ParseColor(source.ReadString());
       }
       /// <summary>
       /// Reads a count, then five integers per entry: kind first, then width, right, height and
@@ -118,7 +118,7 @@ namespace DravoTec.WinForms.Adornments
       }
       private static Enum ReadEnum(AdornmentSource source, Type enumType)
       {
-         string text = source.b();
+         string text = source.ReadString();
          // Case-insensitive; an unknown name throws. Enum.Parse also accepts comma-separated
          // names, so flag combinations can be written as "A, B".
          return (Enum)Enum.Parse(enumType, text, true);
@@ -137,7 +137,7 @@ namespace DravoTec.WinForms.Adornments
          {
             // With no explicit path, the resource path is built from the name with a ".txt"
             // extension.
-            path = source.a((string)null, name, ".txt", ResourceLocator.ResourceAssembly);
+            path = source.GetResourcePath(null, name, ".txt", ResourceLocator.ResourceAssembly);
          }
          if (!source.HasResource(path))
          {
@@ -151,7 +151,7 @@ namespace DravoTec.WinForms.Adornments
          }
          if ((this.Flags & PainterFlags.BorderColor) != 0)
          {
-            string text = source.b();
+            string text = source.ReadString();
             // A value without a comma is taken as an ElementColor name, while one with a comma is
             // a literal colour.
             if (text.IndexOf(',') == -1)
@@ -163,8 +163,8 @@ namespace DravoTec.WinForms.Adornments
                this.BorderColor = AdornmentPainter.ParseColor(text);
             }
          }
-         this.Title = source.b();
-         this.Caption = source.b();
+         this.Title = source.ReadString();
+         this.Caption = source.ReadString();
          this.BorderBounds = AdornmentPainter.ReadRectangle(source);
          this.PaddingBounds = AdornmentPainter.ReadRectangle(source);
          this.LabelBounds = AdornmentPainter.ReadRectangle(source);
@@ -200,7 +200,7 @@ namespace DravoTec.WinForms.Adornments
             this.Segments = AdornmentPainter.ReadSegments(source);
          }
          this.ReadExtra(source);
-         // Closes the source opened by c(path); it runs only when the open succeeded.
+         // Closes the source opened by HasResource(path); it runs only when the open succeeded.
          source.Close();
       }
       protected virtual void ReadExtra(AdornmentSource source)
@@ -219,7 +219,7 @@ namespace DravoTec.WinForms.Adornments
             painterFlags = (PainterFlags)AdornmentPainter.ReadEnum(source, typeof(PainterFlags));
             if ((painterFlags & PainterFlags.InternalRectObj) != 0)
             {
-               source.b();
+               source.ReadString();
             }
             source.Close();
          }

@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Adornments
 		/// <summary>
 		/// The path of a resource relative to this source; a null folder means the source's own.
 		/// </summary>
-		public string a(string folder, string name, string extension, Assembly assembly)
+		public string GetResourcePath(string folder, string name, string extension, Assembly assembly)
 		{
 			return folder == null ? name + extension : folder + "." + name + extension;
 		}
@@ -42,14 +42,14 @@ namespace DravoTec.WinForms.Adornments
 		/// <summary>
 		/// The next value as a string; null past the end.
 		/// </summary>
-		public string b()
+		public string ReadString()
 		{
 			return reader.ReadLine();
 		}
 
 		public int ReadInt32()
 		{
-			return int.Parse(b(), CultureInfo.InvariantCulture);
+			return int.Parse(ReadString(), CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>

@@ -101,7 +101,7 @@ namespace DravoTec.WinForms.Adornments
 		/// <summary>
 		/// A skin whose border.txt names another skin file reads from that file.
 		/// </summary>
-		internal static AdornmentSource a(AdornmentSource source, string path)
+		internal static AdornmentSource OpenSkinFile(AdornmentSource source, string path)
 		{
 			return new EmbeddedResources(null, path);
 		}

@@ -21,22 +21,22 @@ namespace DravoTec.WinForms.Adornments
 		BorderB = 7 | TileHorizontal | Bottom,
 		CornerRB = 8 | Bottom | Right,
 		// Frame of a vertical docked item: top cap, middle, bottom cap.
-		at = 9,
-		au = 10 | TileVertical,
-		av = 11,
+		DockTop = 9,
+		DockVertical = 10 | TileVertical,
+		DockBottom = 11,
 		// Frame of a horizontal docked item: left cap, centre, right cap.
-		aw = 12,
-		ax = 13 | TileHorizontal,
-		ay = 14,
+		DockLeft = 12,
+		DockHorizontal = 13 | TileHorizontal,
+		DockRight = 14,
 		// Inner frame of the Mask item: four corners, then the top, left, right and bottom edges.
-		az = 15 | Alternate,
-		a0 = 16 | Alternate | Right,
-		a1 = 17 | Alternate | Bottom,
-		a2 = 18 | Alternate | Bottom | Right,
-		a3 = 19 | Alternate | TileHorizontal,
-		a4 = 20 | Alternate | TileVertical,
-		a5 = 21 | Alternate | TileVertical | Right,
-		a6 = 22 | Alternate | TileHorizontal | Bottom,
+		InnerCornerLT = 15 | Alternate,
+		InnerCornerRT = 16 | Alternate | Right,
+		InnerCornerLB = 17 | Alternate | Bottom,
+		InnerCornerRB = 18 | Alternate | Bottom | Right,
+		InnerBorderT = 19 | Alternate | TileHorizontal,
+		InnerBorderL = 20 | Alternate | TileVertical,
+		InnerBorderR = 21 | Alternate | TileVertical | Right,
+		InnerBorderB = 22 | Alternate | TileHorizontal | Bottom,
 		// The outside of the four corners, painted in the external colour.
 		OuterTopLeft = 23,
 		OuterTopRight = 24 | Right,
@@ -56,9 +56,9 @@ namespace DravoTec.WinForms.Adornments
 	[Flags]
 	internal enum BorderOptions
 	{
-		a = 1,
-		// Keeps the widest corners seen in LayoutInfo.o and p.
-		b = 2,
+		Mask = 1,
+		// Keeps the widest corners seen in LayoutInfo.widestLeft and widestRight.
+		KeepWidestCorners = 2,
 	}
 
 	[Flags]
@@ -101,38 +101,38 @@ namespace DravoTec.WinForms.Adornments
 	}
 
 	/// <summary>
-	/// The state of one frame paint: a is the top of the current run, c to j its slots, k the
-	/// options, l and m the back and external colours, o and p the widest corners, q the floor
-	/// of the bottom run, b and cg the heights painted.
+	/// The state of one frame paint: the run's top (a bottom run's bottom) and the floor it may not
+	/// go above, the eight slots of the frame, the back and external colours, the widest corners,
+	/// and the heights painted above the bottom run and by it.
 	/// </summary>
 	internal struct LayoutInfo
 	{
-		internal int a;
-		internal int b;
-		internal BorderSlot c, d, e, f, g, h, i, j;
-		internal BorderOptions k;
-		internal Color l;
-		internal Color m;
-		internal int o;
-		internal int p;
-		internal int q;
-		internal int cg;
+		internal int top;
+		internal int upperHeight;
+		internal BorderSlot cornerLT, borderT, cornerRT, cornerLB, borderB, cornerRB, borderL, borderR;
+		internal BorderOptions options;
+		internal Color backColor;
+		internal Color externalColor;
+		internal int widestLeft;
+		internal int widestRight;
+		internal int minTop;
+		internal int bottomHeight;
 	}
 
 	/// <summary>
-	/// The skin cache of one ImageBorderType: c is the folder it loads from, cf the loaded
-	/// painter and b the mutex that guards drawing through it.
+	/// The skin cache of one ImageBorderType: the folder it loads from, the loaded painter and
+	/// the mutex that guards drawing through it.
 	/// </summary>
 	internal struct BorderTypeInfo
 	{
-		internal ImageBorderType c;
-		internal AdornmentPainter cf;
-		internal Mutex b;
+		internal ImageBorderType folder;
+		internal AdornmentPainter painter;
+		internal Mutex mutex;
 
-		internal void a(AdornmentPainter painter)
+		internal void SetPainter(AdornmentPainter painter)
 		{
-			cf = painter;
-			b = new Mutex();
+			this.painter = painter;
+			mutex = new Mutex();
 		}
 	}
 }

@@ -37,25 +37,25 @@ namespace DravoTec.WinForms.Adornments {
 			// Slots default to their own type, so types not listed below load from a folder named
 			// after themselves.
 			for ( int n = 0; n < count; n++ ) {
-				skins[ n ].c = ( ImageBorderType )n;
+				skins[ n ].folder = ( ImageBorderType )n;
 			}
-			// Types 3 to 5 reuse the Arch resource set; the type's own name still picks the bitmap
-			// inside it.
-			skins[ 3 ].c = ImageBorderType.Arch;
-			skins[ 4 ].c = ImageBorderType.Arch;
-			skins[ 5 ].c = ImageBorderType.Arch;
+			// ArchShadow, ArchLine and ArchTab reuse the Arch resource set; the type's own name still
+			// picks the bitmap inside it.
+			skins[ ( int )ImageBorderType.ArchShadow ].folder = ImageBorderType.Arch;
+			skins[ ( int )ImageBorderType.ArchLine ].folder = ImageBorderType.Arch;
+			skins[ ( int )ImageBorderType.ArchTab ].folder = ImageBorderType.Arch;
 			//
-			skins[ 7 ].c = ImageBorderType.Solid;
-			skins[ 8 ].c = ImageBorderType.Solid;
-			skins[ 9 ].c = ImageBorderType.Solid;
-			skins[ 10 ].c = ImageBorderType.Solid;
-			skins[ 11 ].c = ImageBorderType.Solid;
-			skins[ 12 ].c = ImageBorderType.Solid;
-			skins[ 13 ].c = ImageBorderType.Solid;
+			skins[ ( int )ImageBorderType.SolidThin ].folder = ImageBorderType.Solid;
+			skins[ ( int )ImageBorderType.SolidThick ].folder = ImageBorderType.Solid;
+			skins[ ( int )ImageBorderType.SolidShadow ].folder = ImageBorderType.Solid;
+			skins[ ( int )ImageBorderType.SolidLine ].folder = ImageBorderType.Solid;
+			skins[ ( int )ImageBorderType.SolidTab ].folder = ImageBorderType.Solid;
+			skins[ ( int )ImageBorderType.SolidFrame ].folder = ImageBorderType.Solid;
+			skins[ ( int )ImageBorderType.SolidPanel ].folder = ImageBorderType.Solid;
 			//
-			skins[ 17 ].c = ImageBorderType.Rounded;
-			skins[ 18 ].c = ImageBorderType.Rounded;
-			skins[ 19 ].c = ImageBorderType.Rounded;
+			skins[ ( int )ImageBorderType.RoundedThin ].folder = ImageBorderType.Rounded;
+			skins[ ( int )ImageBorderType.RoundedTab ].folder = ImageBorderType.Rounded;
+			skins[ ( int )ImageBorderType.RoundedPanel ].folder = ImageBorderType.Rounded;
 		}
 		/// <include file='doc_strings/CFX.ImageBorder.xml' path='doc/type[@name="ImageBorder"]/constructor[@name=".ctor"]/*'/>
 		public ImageBorder() : this( ImageBorderType.RoundedShadow ) {
@@ -150,24 +150,24 @@ namespace DravoTec.WinForms.Adornments {
 			AdornmentPainter skinBase;
 			// A cached painter is reused; otherwise the built-in resources are loaded once and
 			// stored for later instances.
-			if ( info.cf != null ) {
-				skinBase = info.cf;
+			if ( info.painter != null ) {
+				skinBase = info.painter;
 			} else {
 				// built-in skins
 				string defBmp = type.ToString( );
-				AdornmentSource source = new EmbeddedResources( "Res.", info.c.ToString( ) );
+				AdornmentSource source = new EmbeddedResources( "Res.", info.folder.ToString( ) );
 				AdornmentSource res = source;
 				string defTxt;
 				// A border.txt in the resource set, when it is present and not empty, wraps the
 				// source before the painter is built.
 				AdornmentPainter.ReadFlags( source, "border.txt", out defTxt );
 				if ( !string.IsNullOrEmpty( defTxt ) ) {
-					source = AdornmentHelper.a( source, defTxt );
+					source = AdornmentHelper.OpenSkinFile( source, defTxt );
 				}
 				skinBase = new StockBorderAdornment( source, null, res, defBmp, null, null );
 				// Stores into the cache only once the static constructor has run.
 				if ( initialized ) {
-					skins[ id ].a( skinBase );
+					skins[ id ].SetPainter( skinBase );
 				}
 				// The wrapper is disposed separately only when it is a different object from the
 				// raw resource source.
@@ -189,17 +189,17 @@ namespace DravoTec.WinForms.Adornments {
 
 		/// <summary>
 		/// Paints one horizontal run: a left corner, a stretched center, then a right corner. Slots
-		/// carrying the Bottom flag are aligned upward from m.a, but never above m.q.
+		/// carrying the Bottom flag are aligned upward from layout.top, but never above minTop.
 		/// </summary>
-		void PaintEdge( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo m, BorderSlot slotLt, BorderSlot slotCtr, BorderSlot slotRt, out int heightLt, out int heightRt ) {
+		void PaintEdge( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo layout, BorderSlot slotLt, BorderSlot slotCtr, BorderSlot slotRt, out int heightLt, out int heightRt ) {
 			Size maskLt = element.MeasureSlot( slotLt ),
 				maskCtr = element.MeasureSlot( slotCtr ),
 				maskRt = element.MeasureSlot( slotRt );
 			bool bBottom = ( slotLt & BorderSlot.Bottom ) != 0;
 			int dx = maskLt.Width, dy = maskLt.Height;
-			int top = m.a;
+			int top = layout.top;
 			Rectangle r01 = new Rectangle( r.Left, top, dx, dy );
-			int minTop = m.q;
+			int minTop = layout.minTop;
 			Bitmap bmp = null;
 			pf.IGraphicsEx gxDst = null;
 			Point pt = r01.Location;
@@ -240,15 +240,15 @@ namespace DravoTec.WinForms.Adornments {
 			// corner's height.
 			heightLt = dy;
 			heightRt = maskRt.Height;
-			// With option b the widest corners seen so far are kept in m.o and m.p.
-			if ( ( m.k & BorderOptions.b ) != 0 ) {
-				m.o = Math.Max( m.o, dx );
-				m.p = Math.Max( m.p, maskRt.Width );
+			// With KeepWidestCorners the widest corners seen so far are kept in widestLeft and widestRight.
+			if ( ( layout.options & BorderOptions.KeepWidestCorners ) != 0 ) {
+				layout.widestLeft = Math.Max( layout.widestLeft, dx );
+				layout.widestRight = Math.Max( layout.widestRight, maskRt.Width );
 			}
 			if ( gxDst != null ) {
 				if ( bBottom ) {
-					// A bottom run was drawn upward from m.a, so the buffered copy moves up by the
-					// bitmap height.
+					// A bottom run was drawn upward from layout.top, so the buffered copy moves up by
+					// the bitmap height.
 					pt.Y -= dy;
 				}
 				gxDst.DrawImage( bmp, pt.X, pt.Y );
@@ -262,7 +262,7 @@ namespace DravoTec.WinForms.Adornments {
 		/// Paints one vertical side strip and returns the slot height. A zero or negative height
 		/// draws nothing but still returns that height.
 		/// </summary>
-		int PaintSide( ref pf.PaintInfo pi, ref Rectangle r, int DY, BorderSlot slot, ref LayoutInfo m ) {
+		int PaintSide( ref pf.PaintInfo pi, ref Rectangle r, int DY, BorderSlot slot, ref LayoutInfo layout ) {
 			Size mask = element.MeasureSlot( slot );
 			if ( r.Height <= 0 ) {
 				return mask.Height;
@@ -390,7 +390,7 @@ namespace DravoTec.WinForms.Adornments {
 			// painter is not drawn from two threads at once. It is released in finally even if
 			// drawing throws.
 			if ( initialized && this.id != -1 ) {
-				m = skins[ this.id ].b;
+				m = skins[ this.id ].mutex;
 				if ( m != null ) {
 					m.WaitOne( );
 				}
@@ -513,26 +513,26 @@ namespace DravoTec.WinForms.Adornments {
 		/// and the bottom corners; for a height of 100, a 10 pixel top and an 8 pixel bottom-left,
 		/// the left side is 82 pixels.
 		/// </summary>
-		void PaintFrame( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo m ) {
+		void PaintFrame( ref pf.PaintInfo pi, ref Rectangle r, ref LayoutInfo layout ) {
 			int heightSide, heightLt, heightRt;
 			Rectangle r01 = new Rectangle( 0, 0, 0, 0 );
 			element.ShrinkByBorder( ref r, skin );
-			this.PaintEdge( ref pi, ref r, ref m, m.c, m.d, m.e, out heightLt, out heightRt );
+			this.PaintEdge( ref pi, ref r, ref layout, layout.cornerLT, layout.borderT, layout.cornerRT, out heightLt, out heightRt );
 			// The top run's height becomes the floor the bottom run may not go above.
-			m.q = Math.Max( heightLt, heightRt );
+			layout.minTop = Math.Max( heightLt, heightRt );
 			r01.X = r.Left;
 			r01.Y = r.Top + heightLt;
-			r01.Height = r.Height - ( heightLt + element.MeasureSlot( m.f ).Height );
-			heightSide = this.PaintSide( ref pi, ref r01, heightLt, m.i, ref m );
+			r01.Height = r.Height - ( heightLt + element.MeasureSlot( layout.cornerLB ).Height );
+			heightSide = this.PaintSide( ref pi, ref r01, heightLt, layout.borderL, ref layout );
 			r01.X = r.Right;
 			r01.Y = r.Top + heightRt;
-			r01.Height = r.Height - ( heightRt + element.MeasureSlot( m.h ).Height );
-			this.PaintSide( ref pi, ref r01, heightLt, m.j, ref m );
+			r01.Height = r.Height - ( heightRt + element.MeasureSlot( layout.cornerRB ).Height );
+			this.PaintSide( ref pi, ref r01, heightLt, layout.borderR, ref layout );
 			heightLt += heightSide;
-			m.b = heightLt;
-			m.a = r.Bottom;
-			this.PaintEdge( ref pi, ref r, ref m, m.f, m.g, m.h, out heightLt, out heightRt );
-			m.cg = Math.Max( heightLt, heightRt );
+			layout.upperHeight = heightLt;
+			layout.top = r.Bottom;
+			this.PaintEdge( ref pi, ref r, ref layout, layout.cornerLB, layout.borderB, layout.cornerRB, out heightLt, out heightRt );
+			layout.bottomHeight = Math.Max( heightLt, heightRt );
 		}
 
 		/// <summary>
@@ -604,21 +604,21 @@ namespace DravoTec.WinForms.Adornments {
 				}
 			}
 			info.rBack = t;
-			LayoutInfo c = new LayoutInfo( );
-			c.k = 0;
-			c.b = 0;
-			c.a = r.Top;
-			c.l = info.clrBack;
-			c.m = info.clrExternal;
-			c.c = BorderSlot.CornerLT;
-			c.d = BorderSlot.BorderT;
-			c.e = BorderSlot.CornerRT;
-			c.f = BorderSlot.CornerLB;
-			c.g = BorderSlot.BorderB;
-			c.h = BorderSlot.CornerRB;
-			c.i = BorderSlot.BorderL;
-			c.j = BorderSlot.BorderR;
-			this.PaintFrame( ref pi, ref r, ref c );
+			LayoutInfo layout = new LayoutInfo( );
+			layout.options = 0;
+			layout.upperHeight = 0;
+			layout.top = r.Top;
+			layout.backColor = info.clrBack;
+			layout.externalColor = info.clrExternal;
+			layout.cornerLT = BorderSlot.CornerLT;
+			layout.borderT = BorderSlot.BorderT;
+			layout.cornerRT = BorderSlot.CornerRT;
+			layout.cornerLB = BorderSlot.CornerLB;
+			layout.borderB = BorderSlot.BorderB;
+			layout.cornerRB = BorderSlot.CornerRB;
+			layout.borderL = BorderSlot.BorderL;
+			layout.borderR = BorderSlot.BorderR;
+			this.PaintFrame( ref pi, ref r, ref layout );
 			if ( bItems && info.host != null && skin.Items != null ) {
 				AdornmentElementDrawer[] infoItems = skin.Items;
 				for ( int n = 0; n < infoItems.Length; n++ ) {
@@ -708,8 +708,8 @@ namespace DravoTec.WinForms.Adornments {
 			ext1 = int00;
 			if ( AdornmentHelper.IsVertical( edge ) ) {
 				if ( !ai.bNoAdornment ) {
-					Size szTop = element.MeasureSlot( BorderSlot.at ),
-						szBottom = element.MeasureSlot( BorderSlot.av );
+					Size szTop = element.MeasureSlot( BorderSlot.DockTop ),
+						szBottom = element.MeasureSlot( BorderSlot.DockBottom );
 					if ( edge == DockArea.Right ) {
 						ext1.X = ext1.Right - skin.CornerRadius;
 					} else {
@@ -717,17 +717,17 @@ namespace DravoTec.WinForms.Adornments {
 					}
 					ext1.Y -= skin.IconBounds.Top;
 					ext1.Size = szTop;
-					element.Draw( pi.gx, BorderSlot.at, ref ext1 );
+					element.Draw( pi.gx, BorderSlot.DockTop, ref ext1 );
 					ext1.Y += szTop.Height;
 					// The middle covers the docked height plus the icon overhang above and below,
 					// minus both caps.
 					ext1.Height = int00.Height + skin.IconBounds.Top + skin.IconBounds.Height - ( szTop.Height + szBottom.Height );
-					Size szMiddle = element.MeasureSlot( BorderSlot.au );
+					Size szMiddle = element.MeasureSlot( BorderSlot.DockVertical );
 					ext1.Width = szMiddle.Width;
-					element.Draw( pi.gx, BorderSlot.au, ref ext1, skin.MarginBounds.Left, false );
+					element.Draw( pi.gx, BorderSlot.DockVertical, ref ext1, skin.MarginBounds.Left, false );
 					ext1.Y = int00.Bottom - szBottom.Height + skin.IconBounds.Height;
 					ext1.Size = szBottom;
-					element.Draw( pi.gx, BorderSlot.av, ref ext1 );
+					element.Draw( pi.gx, BorderSlot.DockBottom, ref ext1 );
 				}
 				int w = skin.IconBounds.Width;
 				if ( edge == DockArea.Left ) {
@@ -737,8 +737,8 @@ namespace DravoTec.WinForms.Adornments {
 				return;
 			}
 			if ( !ai.bNoAdornment ) {
-				Size szLeft = element.MeasureSlot( BorderSlot.aw ),
-					szRight = element.MeasureSlot( BorderSlot.ay );
+				Size szLeft = element.MeasureSlot( BorderSlot.DockLeft ),
+					szRight = element.MeasureSlot( BorderSlot.DockRight );
 				if ( edge == DockArea.Bottom ) {
 					ext1.Y = ext1.Bottom - skin.Spacing;
 				} else {
@@ -746,15 +746,15 @@ namespace DravoTec.WinForms.Adornments {
 				}
 				ext1.X -= skin.ValueBounds.Left;
 				ext1.Size = szLeft;
-				element.Draw( pi.gx, BorderSlot.aw, ref ext1 );
+				element.Draw( pi.gx, BorderSlot.DockLeft, ref ext1 );
 				ext1.X += szLeft.Width;
 				ext1.Width = int00.Width + skin.ValueBounds.Left + skin.ValueBounds.Width - ( szLeft.Width + szRight.Width );
-				Size szCenter = element.MeasureSlot( BorderSlot.ax );
+				Size szCenter = element.MeasureSlot( BorderSlot.DockHorizontal );
 				ext1.Height = szCenter.Height;
-				element.Draw( pi.gx, BorderSlot.ax, ref ext1, skin.MarginBounds.Left, true );
+				element.Draw( pi.gx, BorderSlot.DockHorizontal, ref ext1, skin.MarginBounds.Left, true );
 				ext1.X = int00.Right - szRight.Width + skin.ValueBounds.Width;
 				ext1.Size = szRight;
-				element.Draw( pi.gx, BorderSlot.ay, ref ext1 );
+				element.Draw( pi.gx, BorderSlot.DockRight, ref ext1 );
 			}
 			int h = skin.ValueBounds.Height;
 			if ( edge == DockArea.Top ) {
@@ -779,18 +779,18 @@ namespace DravoTec.WinForms.Adornments {
 			element.ShrinkByBorder( ref r, skin );
 			BorderSlot slotTop, slotLeft, slotRight, slotBottom;
 			if ( ( skin.Flags & PainterFlags.InternalRectExtra ) != 0 ) {
-				slotTop = BorderSlot.a3;
-				slotLeft = BorderSlot.a4;
-				slotRight = BorderSlot.a5;
-				slotBottom = BorderSlot.a6;
+				slotTop = BorderSlot.InnerBorderT;
+				slotLeft = BorderSlot.InnerBorderL;
+				slotRight = BorderSlot.InnerBorderR;
+				slotBottom = BorderSlot.InnerBorderB;
 			} else {
-				slotTop = BorderSlot.ax;
-				slotLeft = BorderSlot.au;
-				slotRight = BorderSlot.au;
-				slotBottom = BorderSlot.ax;
+				slotTop = BorderSlot.DockHorizontal;
+				slotLeft = BorderSlot.DockVertical;
+				slotRight = BorderSlot.DockVertical;
+				slotBottom = BorderSlot.DockHorizontal;
 			}
-			LayoutInfo c = new LayoutInfo( );
-			c.k = BorderOptions.a;
+			LayoutInfo layout = new LayoutInfo( );
+			layout.options = BorderOptions.Mask;
 			bool bBg;
 			// Back fill behind the edges happens only when the back color differs from the
 			// external color and is not Transparent.
@@ -800,20 +800,20 @@ namespace DravoTec.WinForms.Adornments {
 				bBg = false;
 			}
 			if ( bBg ) {
-				c.k |= BorderOptions.b;
+				layout.options |= BorderOptions.KeepWidestCorners;
 			}
-			c.b = 0;
-			c.a = r.Top;
-			c.l = ai.clrBack;
-			c.m = ai.clrExternal;
-			c.c = BorderSlot.az;
-			c.d = slotTop;
-			c.e = BorderSlot.a0;
-			c.f = BorderSlot.a1;
-			c.g = slotBottom;
-			c.h = BorderSlot.a2;
-			c.i = slotLeft;
-			c.j = slotRight;
+			layout.upperHeight = 0;
+			layout.top = r.Top;
+			layout.backColor = ai.clrBack;
+			layout.externalColor = ai.clrExternal;
+			layout.cornerLT = BorderSlot.InnerCornerLT;
+			layout.borderT = slotTop;
+			layout.cornerRT = BorderSlot.InnerCornerRT;
+			layout.cornerLB = BorderSlot.InnerCornerLB;
+			layout.borderB = slotBottom;
+			layout.cornerRB = BorderSlot.InnerCornerRB;
+			layout.borderL = slotLeft;
+			layout.borderR = slotRight;
 			if ( bBg ) {
 				Rectangle[] edges = element.LayoutSides( skin.Edges, r );
 				if ( edges != null ) {
@@ -822,7 +822,7 @@ namespace DravoTec.WinForms.Adornments {
 					brush.Dispose( );
 				}
 			}
-			this.PaintFrame( ref pi, ref r, ref c );
+			this.PaintFrame( ref pi, ref r, ref layout );
 			this.FrameUpdate( ref r );
 		}
 

@@ -106,9 +106,9 @@ namespace Adornments.Tests
 			atlas.ApplyMaskSet(set, true);
 			Assert.Same(own, atlas[BorderSlot.CornerLT].Image);
 			Assert.Equal(new Rectangle(1, 1, 4, 4), atlas[BorderSlot.CornerLT].Bounds);
-			Assert.Same(set.MaskBitmap, atlas[BorderSlot.az].Image);
-			Assert.Equal(new Rectangle(0, 0, 3, 3), atlas[BorderSlot.az].Bounds);
-			Assert.Equal(new Rectangle(7, 0, 3, 3), atlas[BorderSlot.a6].Bounds);
+			Assert.Same(set.MaskBitmap, atlas[BorderSlot.InnerCornerLT].Image);
+			Assert.Equal(new Rectangle(0, 0, 3, 3), atlas[BorderSlot.InnerCornerLT].Bounds);
+			Assert.Equal(new Rectangle(7, 0, 3, 3), atlas[BorderSlot.InnerBorderB].Bounds);
 			Assert.Null(atlas[BorderSlot.OuterTopLeft].Image);
 		}
 
