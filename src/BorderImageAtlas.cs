@@ -9,7 +9,7 @@ namespace DravoTec.WinForms.Adornments
 	/// </summary>
 	internal sealed class BorderImageAtlas
 	{
-		private const int IndexMask = 31;
+		internal const int IndexMask = 31;
 		private const int StockFirst = 15;
 		private const int StockCount = 23;
 

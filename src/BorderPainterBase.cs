@@ -228,10 +228,10 @@ namespace DravoTec.WinForms.Adornments
 			ImageAttributes result = new ImageAttributes();
 			ColorMatrix matrix = new ColorMatrix();
 
-			matrix.Matrix00 = (float) color.R / 255f;
-			matrix.Matrix11 = (float) color.G / 255f;
-			matrix.Matrix22 = (float) color.B / 255f;
-			matrix.Matrix33 = (float) color.A / 255f;
+			matrix.Matrix00 = color.R / 255f;
+			matrix.Matrix11 = color.G / 255f;
+			matrix.Matrix22 = color.B / 255f;
+			matrix.Matrix33 = color.A / 255f;
 
 			result.SetWrapMode(WrapMode.Tile);
 			result.SetColorMatrix(matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);

@@ -241,7 +241,7 @@ namespace DravoTec.WinForms.Adornments
 			BorderImageAtlas arr = startImages.IsEmpty ? endImages : startImages;
 
 			// A slot with an index is measured itself; a side group alone goes to the switch.
-			if (((int) slot & 31) != 0)
+			if (((int) slot & BorderImageAtlas.IndexMask) != 0)
 			{
 				ImageSlice clrData = arr[slot];
 

@@ -95,7 +95,7 @@ namespace DravoTec.WinForms.Adornments {
          }
 
          // A zero width or height would give a degenerate gradient rectangle, so nothing is
-         // painted and the call still reports VALID.
+         // painted and the call still reports Handled.
          if (area.Width   == 0 ||
              area.Height  == 0) {
             return AdornmentFlags.Handled;

@@ -215,7 +215,7 @@ namespace DravoTec.WinForms.Adornments
                     // gx is not cut off.
                     Region clip = new Region(r);
                     gx.Clip = clip;
-                    gx.DrawImage(image, (RectangleF)rectImage);
+                    gx.DrawImage(image, rectImage);
                     clip.Dispose();
                     gx.Clip = null;
                     break;

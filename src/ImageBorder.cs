@@ -69,7 +69,7 @@ namespace DravoTec.WinForms.Adornments {
 		/// the loaded color.
 		/// </summary>
 		void pf.IPersistable.Serialize( bool bSet, pf.IPersistBase persist ) {
-			this.type = ( ImageBorderType )persist.Serialize( "Type", ( Enum )this.type, ( Enum )ImageBorderType.RoundedShadow );
+			this.type = ( ImageBorderType )persist.Serialize( "Type", this.type, ImageBorderType.RoundedShadow );
 			persist.Serialize( "Color", ref element.BorderColor );
 			// On load the skin for the restored type is rebuilt with paint true, which releases
 			// the previous painter first.
@@ -416,7 +416,7 @@ namespace DravoTec.WinForms.Adornments {
 				}
 			}
 			gx.Smooth = smooth;
-			return ( pf.AdornmentFlags )1;
+			return pf.AdornmentFlags.Handled;
 		}
 
 		void pf.IAdornment.RecalcLayout( pf.AdornmentItem item, ref Rectangle int00, ref Rectangle s, int nFlags ) {
@@ -494,15 +494,15 @@ namespace DravoTec.WinForms.Adornments {
 		}
 
 		/// <summary>
-		/// The skin's own color source is reported to the host only when both bits of 3072 are set;
-		/// otherwise 0 is sent.
+		/// The skin's own color source is reported to the host only when BorderColor and
+		/// GradientList are both set; otherwise 0 is sent.
 		/// </summary>
 		void UpdateElementColor( ) {
 			if ( host == null ) {
 				return;
 			}
 			pf.ElementColor elementColor = 0;
-			if ( ( skin.Flags & ( PainterFlags )3072 ) == ( PainterFlags )3072 ) {
+			if ( ( skin.Flags & ( PainterFlags.BorderColor | PainterFlags.GradientList ) ) == ( PainterFlags.BorderColor | PainterFlags.GradientList ) ) {
 				elementColor = skin.ColorSource;
 			}
 			host.SetElementInfo( ( pf.AdornmentElement )1, elementColor );

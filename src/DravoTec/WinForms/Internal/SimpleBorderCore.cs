@@ -283,17 +283,17 @@ namespace DravoTec.WinForms.Internal
       {
          // Adding 1 lets 255 reach exactly 192 and 128. For example, a base of 100 gives 75 for
          // shadow and 50 for dark shadow, and 0 stays 0.
-         int red = (int)(color.R + 1);
-         int green = (int)(color.G + 1);
-         int blue = (int)(color.B + 1);
+         int red = color.R + 1;
+         int green = color.G + 1;
+         int blue = color.B + 1;
          shadow = Color.FromArgb(red * 3 / 4, green * 3 / 4, blue * 3 / 4);
          darkShadow = Color.FromArgb(red / 2, green / 2, blue / 2);
       }
       private static void GetHighlightColors(Color color, out Color highlight, out Color light)
       {
-         int r = (int)color.R;
-         int g = (int)color.G;
-         int b = (int)color.B;
+         int r = color.R;
+         int g = color.G;
+         int b = color.B;
          // Raises each channel by a third (highlight) or a seventh (light), capped at 255. For
          // example, a base of 90 gives 120 and 102, and 200 gives 255 and 228. Black stays black,
          // and alpha is dropped in all derived colours.
