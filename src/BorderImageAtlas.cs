@@ -38,27 +38,27 @@ namespace DravoTec.WinForms.Adornments
 		/// </summary>
 		public static Rectangle[] LoadSlices(AdornmentSource source)
 		{
-			int j = source.ReadInt32();
+			int count = source.ReadInt32();
 
-			if (j == -1)
+			if (count == -1)
 			{
 				return null;
 			}
 
-			Rectangle[] v = new Rectangle[j];
+			Rectangle[] slices = new Rectangle[count];
 			int groups = source.ReadInt32(), k = 0;
 
-			for (int e = 0; e < groups; e++)
+			for (int group = 0; group < groups; group++)
 			{
 				int next = source.ReadInt32();
 
 				while (k < next)
-					v[k++] = Rectangle.Empty;
+					slices[k++] = Rectangle.Empty;
 
-				int a = source.ReadInt32(), b = source.ReadInt32(), c = source.ReadInt32(), d = source.ReadInt32();
-				v[k++] = new Rectangle (a, b, c, d);
+				int x = source.ReadInt32(), y = source.ReadInt32(), width = source.ReadInt32(), height = source.ReadInt32();
+				slices[k++] = new Rectangle (x, y, width, height);
 			}
-			return v;
+			return slices;
 		}
 
 		public static BorderImageAtlas CreateAtlas(AdornmentSource source, Bitmap bitmap)

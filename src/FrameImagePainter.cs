@@ -6,21 +6,21 @@ using DravoTec.WinForms.Internal;
 namespace DravoTec.WinForms.Adornments
 {
 	/// <summary>
-	/// Paints a frame from two image atlases: startImages holds the colour strips and endImages
+	/// Paints a frame from two image atlases: colorImages holds the colour strips and maskImages
 	/// holds the shaded mask drawn beneath them.
 	/// </summary>
 	internal sealed class FrameImagePainter : BorderPainterBase
 	{
 		private StockBorderAdornment border;
-		internal BorderImageAtlas startImages;
-		internal BorderImageAtlas endImages;
+		internal BorderImageAtlas colorImages;
+		internal BorderImageAtlas maskImages;
 		internal PainterFlags flags;
 
 		public FrameImagePainter(StockBorderAdornment border) : base(border)
 		{
 			this.border = border;
-			this.startImages = border.BorderImages;
-			this.endImages = border.MaskImages;
+			this.colorImages = border.BorderImages;
+			this.maskImages = border.MaskImages;
 			this.flags = border.Flags;
 
 			if ((this.flags & PainterFlags.InternalRectObj) != 0) this.SetBorderType(border.BorderStyle);
@@ -28,8 +28,8 @@ namespace DravoTec.WinForms.Adornments
 
 		public override void Draw(IGraphicsEx gx, BorderSlot slot, ref Rectangle rect)
 		{
-			ImageSlice colorData = startImages[slot];
-			ImageSlice transData = endImages[slot];
+			ImageSlice colorData = colorImages[slot];
+			ImageSlice transData = maskImages[slot];
 			// The mask is always drawn first with the shadow attributes, and the colour slice is
 			// laid over it only when one exists.
 			gx.DrawImage(transData.Image, rect, transData.Bounds.X, transData.Bounds.Y,
@@ -43,8 +43,8 @@ namespace DravoTec.WinForms.Adornments
 
 		public override void Draw(IGraphicsEx gx, BorderSlot slot, ref Rectangle rect, int cornerLength, bool horizontal)
 		{
-			ImageSlice colorData = startImages[slot];
-			ImageSlice transData = endImages[slot];
+			ImageSlice colorData = colorImages[slot];
+			ImageSlice transData = maskImages[slot];
 
 			Rectangle clrRect = colorData.Bounds;
 			Rectangle transRect = transData.Bounds;
@@ -189,15 +189,15 @@ namespace DravoTec.WinForms.Adornments
 		/// </summary>
 		private void DrawCorner(IGraphicsEx gx, BorderSlot slot, Point location, ImageAttributes att)
 		{
-			ImageSlice clrData = endImages[slot];
-			Rectangle clrRect = clrData.Bounds;
+			ImageSlice maskData = maskImages[slot];
+			Rectangle maskRect = maskData.Bounds;
 
-			if ((slot & BorderSlot.Right) != 0) location.X -= clrRect.Width;
-			if ((slot & BorderSlot.Bottom) != 0) location.Y -= clrRect.Height;
+			if ((slot & BorderSlot.Right) != 0) location.X -= maskRect.Width;
+			if ((slot & BorderSlot.Bottom) != 0) location.Y -= maskRect.Height;
 
-			Rectangle transRect = new Rectangle(location, clrRect.Size);
-			gx.DrawImage(clrData.Image, transRect,
-				clrRect.X, clrRect.Y, clrRect.Width, clrRect.Height,
+			Rectangle dest = new Rectangle(location, maskRect.Size);
+			gx.DrawImage(maskData.Image, dest,
+				maskRect.X, maskRect.Y, maskRect.Width, maskRect.Height,
 				GraphicsUnit.Pixel, att);
 		}
 
@@ -238,7 +238,7 @@ namespace DravoTec.WinForms.Adornments
 		public override Size MeasureSlot(BorderSlot slot)
 		{
 			// Falls back to the mask atlas when the colour atlas is empty.
-			BorderImageAtlas arr = startImages.IsEmpty ? endImages : startImages;
+			BorderImageAtlas arr = colorImages.IsEmpty ? maskImages : colorImages;
 
 			// A slot with an index is measured itself; a side group alone goes to the switch.
 			if (((int) slot & BorderImageAtlas.IndexMask) != 0)
@@ -248,7 +248,7 @@ namespace DravoTec.WinForms.Adornments
 				if (clrData.Image == null)
 				{
 					// A slot with no colour image is measured from the mask atlas instead.
-					return endImages[slot].Bounds.Size;
+					return maskImages[slot].Bounds.Size;
 				}
 				return arr[slot].Bounds.Size;
 			}
@@ -283,10 +283,10 @@ namespace DravoTec.WinForms.Adornments
 
 			// A side's thickness is the larger of its two end pieces, so a taller corner is never
 			// clipped.
-			Size clrSize = arr[elem0].Bounds.Size;
-			Size transSize = arr[elem1].Bounds.Size;
-			return new Size(Math.Max(clrSize.Width, transSize.Width),
-				Math.Max(clrSize.Height, transSize.Height));
+			Size size0 = arr[elem0].Bounds.Size;
+			Size size1 = arr[elem1].Bounds.Size;
+			return new Size(Math.Max(size0.Width, size1.Width),
+				Math.Max(size0.Height, size1.Height));
 		}
 	}
 }

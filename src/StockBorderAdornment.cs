@@ -37,12 +37,12 @@ namespace DravoTec.WinForms.Adornments
 				Flags |= PainterFlags.ExtractBitmaps | PainterFlags.MaskScale;
 
 				// Any flag other than RoundedRectStock selects the square set.
-				BorderImageSet q = (Flags & PainterFlags.RoundedRectStock) == 0 ? squareImages : roundImages;
+				BorderImageSet set = (Flags & PainterFlags.RoundedRectStock) == 0 ? squareImages : roundImages;
 
 				// The border atlas takes the stock border bitmap and the mask atlas the stock mask
 				// bitmap for the merged slots.
-				BorderImages.ApplyMaskSet(q, false);
-				MaskImages.ApplyMaskSet(q, true);
+				BorderImages.ApplyMaskSet(set, false);
+				MaskImages.ApplyMaskSet(set, true);
 			}
 
 			if ((Flags & PainterFlags.ExtractBitmaps) != 0)
