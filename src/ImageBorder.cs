@@ -419,7 +419,7 @@ namespace DravoTec.WinForms.Adornments {
 			return pf.AdornmentFlags.Handled;
 		}
 
-		void pf.IAdornment.RecalcLayout( pf.AdornmentItem item, ref Rectangle int00, ref Rectangle s, int nFlags ) {
+		void pf.IAdornment.RecalcLayout( pf.AdornmentItem item, ref Rectangle rect, ref Rectangle innerRect, int nFlags ) {
 			switch ( item ) {
 				case pf.AdornmentItem.Background:
 					// Skin items are given to the host during layout, before the inner rectangle
@@ -431,24 +431,24 @@ namespace DravoTec.WinForms.Adornments {
 							m2.Draw( host );
 						}
 					}
-					// Without MaskExternal, s gets the inner rectangle and int00 is reduced to
-					// content only when nFlags is 0. With MaskExternal, only a nonzero nFlags
-					// reduces int00.
+					// Without MaskExternal, innerRect gets the inner rectangle and rect is reduced
+					// to content only when nFlags is 0. With MaskExternal, only a nonzero nFlags
+					// reduces rect.
 					if ( ( skin.Flags & PainterFlags.MaskExternal ) == 0 ) {
-						s = element.ComputeInnerRect( ref int00, ref skin.LabelBounds );
+						innerRect = element.ComputeInnerRect( ref rect, ref skin.LabelBounds );
 						if ( nFlags == 0 ) {
-							element.TryGetContentRect( ref int00, true, skin );
+							element.TryGetContentRect( ref rect, true, skin );
 						}
 					} else if ( nFlags != 0 ) {
-						element.TryGetContentRect( ref int00, true, skin );
+						element.TryGetContentRect( ref rect, true, skin );
 					}
 					break;
 				case pf.AdornmentItem.Adornment:
-					this.Adornment( ref int00, ref s, ( DockArea )nFlags );
+					this.Adornment( ref rect, ref innerRect, ( DockArea )nFlags );
 					break;
 				case pf.AdornmentItem.Mask:
 					if ( ( skin.Flags & PainterFlags.InternalRect ) != 0 ) {
-						this.FrameUpdate( ref int00 );
+						this.FrameUpdate( ref rect );
 					}
 					break;
 			}
@@ -629,7 +629,7 @@ namespace DravoTec.WinForms.Adornments {
 			element.TryGetContentRect( ref r, false, skin );
 		}
 
-		void DrawAdornment( ref pf.PaintInfo pi, ref Rectangle int00, DockArea edge, ref pf.AdornmentInfo ai ) {
+		void DrawAdornment( ref pf.PaintInfo pi, ref Rectangle rect, DockArea edge, ref pf.AdornmentInfo ai ) {
 			// MaskExternal skins reserve a strip of CornerRadius (sides) or Spacing (top and
 			// bottom), fill it with the external color, then paint a full background into the
 			// rest.
@@ -638,27 +638,27 @@ namespace DravoTec.WinForms.Adornments {
 				Rectangle strip;
 				if ( AdornmentHelper.IsVertical( edge ) ) {
 					dim = skin.CornerRadius;
-					int00.Width -= dim;
+					rect.Width -= dim;
 					if ( edge == DockArea.Left ) {
-						pos = int00.X;
-						int00.X += dim;
+						pos = rect.X;
+						rect.X += dim;
 					} else {
-						pos = int00.Right;
+						pos = rect.Right;
 					}
-					strip = new Rectangle( pos, int00.Y, dim, int00.Height );
+					strip = new Rectangle( pos, rect.Y, dim, rect.Height );
 				} else {
 					dim = skin.Spacing;
-					int00.Height -= dim;
+					rect.Height -= dim;
 					if ( edge == DockArea.Top ) {
-						pos = int00.Y;
-						int00.Y += dim;
+						pos = rect.Y;
+						rect.Y += dim;
 					} else {
-						pos = int00.Bottom;
+						pos = rect.Bottom;
 					}
-					strip = new Rectangle( int00.X, pos, int00.Width, dim );
+					strip = new Rectangle( rect.X, pos, rect.Width, dim );
 				}
 				AdornmentHelper.PaintRectangle( ref pi, ref strip, null, ai.clrExternal );
-				this.DrawBackground( ref ai, ref pi, ref int00, false );
+				this.DrawBackground( ref ai, ref pi, ref rect, false );
 				return;
 			}
 			// Otherwise the part of rBack beside the docked area is filled, and rBack is reduced
@@ -667,15 +667,15 @@ namespace DravoTec.WinForms.Adornments {
 			int adj;
 			if ( AdornmentHelper.IsVertical( edge ) ) {
 				if ( edge == DockArea.Right ) {
-					ext1.Width = ext1.Right - int00.Right + int00.Width - skin.ClientBounds.Width;
+					ext1.Width = ext1.Right - rect.Right + rect.Width - skin.ClientBounds.Width;
 					ext1.X = ai.rBack.Right - ext1.Width;
 					adj = ext1.Width + skin.ScrollBounds.Width;
 				} else {
 					if ( ( skin.Flags & PainterFlags.InternalLine ) != 0 ) {
-						ext1.Width = int00.Left - ext1.Left + int00.Width;
+						ext1.Width = rect.Left - ext1.Left + rect.Width;
 						adj = ext1.Width;
 					} else {
-						ext1.Width = ext1.Left - int00.Left + int00.Width;
+						ext1.Width = ext1.Left - rect.Left + rect.Width;
 						ext1.Width += skin.ClientBounds.Left;
 						adj = ext1.Width + skin.ScrollBounds.Left;
 					}
@@ -684,15 +684,15 @@ namespace DravoTec.WinForms.Adornments {
 				ai.rBack.Width -= adj;
 			} else {
 				if ( edge == DockArea.Bottom ) {
-					ext1.Height = ext1.Bottom - int00.Bottom + int00.Height - skin.ClientBounds.Height;
+					ext1.Height = ext1.Bottom - rect.Bottom + rect.Height - skin.ClientBounds.Height;
 					ext1.Y = ai.rBack.Bottom - ext1.Height;
 					adj = ext1.Height + skin.ScrollBounds.Height;
 				} else {
 					if ( ( skin.Flags & PainterFlags.InternalLine ) != 0 ) {
-						ext1.Height = int00.Top - ext1.Top + int00.Height;
+						ext1.Height = rect.Top - ext1.Top + rect.Height;
 						adj = ext1.Height;
 					} else {
-						ext1.Height = ext1.Top - int00.Top + int00.Height;
+						ext1.Height = ext1.Top - rect.Top + rect.Height;
 						ext1.Height += skin.ClientBounds.Top;
 						adj = ext1.Height + skin.ScrollBounds.Top;
 					}
@@ -704,8 +704,8 @@ namespace DravoTec.WinForms.Adornments {
 				AdornmentHelper.PaintRectangle( ref pi, ref ext1, pi.adornmentBack, ai.clrBack );
 			}
 			// Draws the dock frame as two caps and a stretched middle, then removes the icon or
-			// value bounds from int00.
-			ext1 = int00;
+			// value bounds from rect.
+			ext1 = rect;
 			if ( AdornmentHelper.IsVertical( edge ) ) {
 				if ( !ai.bNoAdornment ) {
 					Size szTop = element.MeasureSlot( BorderSlot.DockTop ),
@@ -721,19 +721,19 @@ namespace DravoTec.WinForms.Adornments {
 					ext1.Y += szTop.Height;
 					// The middle covers the docked height plus the icon overhang above and below,
 					// minus both caps.
-					ext1.Height = int00.Height + skin.IconBounds.Top + skin.IconBounds.Height - ( szTop.Height + szBottom.Height );
+					ext1.Height = rect.Height + skin.IconBounds.Top + skin.IconBounds.Height - ( szTop.Height + szBottom.Height );
 					Size szMiddle = element.MeasureSlot( BorderSlot.DockVertical );
 					ext1.Width = szMiddle.Width;
 					element.Draw( pi.gx, BorderSlot.DockVertical, ref ext1, skin.MarginBounds.Left, false );
-					ext1.Y = int00.Bottom - szBottom.Height + skin.IconBounds.Height;
+					ext1.Y = rect.Bottom - szBottom.Height + skin.IconBounds.Height;
 					ext1.Size = szBottom;
 					element.Draw( pi.gx, BorderSlot.DockBottom, ref ext1 );
 				}
 				int w = skin.IconBounds.Width;
 				if ( edge == DockArea.Left ) {
-					int00.X += w;
+					rect.X += w;
 				}
-				int00.Width -= w;
+				rect.Width -= w;
 				return;
 			}
 			if ( !ai.bNoAdornment ) {
@@ -748,19 +748,19 @@ namespace DravoTec.WinForms.Adornments {
 				ext1.Size = szLeft;
 				element.Draw( pi.gx, BorderSlot.DockLeft, ref ext1 );
 				ext1.X += szLeft.Width;
-				ext1.Width = int00.Width + skin.ValueBounds.Left + skin.ValueBounds.Width - ( szLeft.Width + szRight.Width );
+				ext1.Width = rect.Width + skin.ValueBounds.Left + skin.ValueBounds.Width - ( szLeft.Width + szRight.Width );
 				Size szCenter = element.MeasureSlot( BorderSlot.DockHorizontal );
 				ext1.Height = szCenter.Height;
 				element.Draw( pi.gx, BorderSlot.DockHorizontal, ref ext1, skin.MarginBounds.Left, true );
-				ext1.X = int00.Right - szRight.Width + skin.ValueBounds.Width;
+				ext1.X = rect.Right - szRight.Width + skin.ValueBounds.Width;
 				ext1.Size = szRight;
 				element.Draw( pi.gx, BorderSlot.DockRight, ref ext1 );
 			}
 			int h = skin.ValueBounds.Height;
 			if ( edge == DockArea.Top ) {
-				int00.Y += h;
+				rect.Y += h;
 			}
-			int00.Height -= h;
+			rect.Height -= h;
 		}
 
 		/// <summary>
@@ -827,38 +827,38 @@ namespace DravoTec.WinForms.Adornments {
 		}
 
 		/// <summary>
-		/// Layout counterpart of DrawAdornment: it removes the same dimension from int00 and the
-		/// scroll bounds from ext1, so painting and layout agree.
+		/// Layout counterpart of DrawAdornment: it removes the same dimension from rect and the
+		/// scroll bounds from innerRect, so painting and layout agree.
 		/// </summary>
-		void Adornment( ref Rectangle int00, ref Rectangle ext1, DockArea edge ) {
+		void Adornment( ref Rectangle rect, ref Rectangle innerRect, DockArea edge ) {
 			int dim, dimExt;
 			bool bMaskExternal = ( skin.Flags & PainterFlags.MaskExternal ) != 0;
 			if ( bMaskExternal ) {
-				element.TryGetContentRect( ref int00, true, skin );
+				element.TryGetContentRect( ref rect, true, skin );
 			}
 			if ( AdornmentHelper.IsVertical( edge ) ) {
 				dim = bMaskExternal ? skin.CornerRadius : skin.IconBounds.Width;
 				if ( edge == DockArea.Left ) {
 					dimExt = skin.ScrollBounds.Width;
-					int00.X += dim;
-					ext1.X += dimExt;
+					rect.X += dim;
+					innerRect.X += dimExt;
 				} else {
 					dimExt = skin.ScrollBounds.Left;
 				}
-				int00.Width -= dim;
-				ext1.Width -= dimExt;
+				rect.Width -= dim;
+				innerRect.Width -= dimExt;
 				return;
 			}
 			dim = bMaskExternal ? skin.Spacing : skin.ValueBounds.Height;
 			if ( edge == DockArea.Top ) {
 				dimExt = skin.ScrollBounds.Height;
-				int00.Y += dim;
-				ext1.Y += dimExt;
+				rect.Y += dim;
+				innerRect.Y += dimExt;
 			} else {
 				dimExt = skin.ScrollBounds.Top;
 			}
-			int00.Height -= dim;
-			ext1.Height -= dimExt;
+			rect.Height -= dim;
+			innerRect.Height -= dimExt;
 		}
 
 		void FrameUpdate( ref Rectangle r ) {
