@@ -14,13 +14,13 @@ namespace DravoTec.WinForms.Adornments
 			bounds = AdornmentPainter.ReadRectangle(info);
 		}
 
-		public void Draw(IAdornmentHost ph)
+		public void Draw(IAdornmentHost host)
 		{
 			Rectangle rc = new Rectangle(0,0,0,0);
-			ph.DrawElement(null, this.element, ref rc);
+			host.DrawElement(null, this.element, ref rc);
 		}
 
-		public void DrawWithOffset(IAdornmentHost ph, IGraphicsEx gx, ref Rectangle rect)
+		public void DrawWithOffset(IAdornmentHost host, IGraphicsEx gx, ref Rectangle rect)
 		{
 			Rectangle r = rect;
 
@@ -45,7 +45,7 @@ namespace DravoTec.WinForms.Adornments
 			{
 				r.Height += bounds.Height;
 			}
-			ph.DrawElement(gx, this.element, ref r);
+			host.DrawElement(gx, this.element, ref r);
 		}
 	}
 }

@@ -166,7 +166,7 @@ namespace DravoTec.WinForms.Adornments {
             }
          }
 
-         bool   pgb = false;
+         bool   pathGradient = false;
          Brush  br = null;
 
          // These go through the properties, so empty colors fall back to the host's ambient Fore
@@ -243,7 +243,7 @@ namespace DravoTec.WinForms.Adornments {
             pb.CenterColor = toColor;
             // The brush keeps its own copy of the path points, so the path can be disposed here.
             path.Dispose();
-            pgb = true;
+            pathGradient = true;
             break;
 
          default:
@@ -256,7 +256,7 @@ namespace DravoTec.WinForms.Adornments {
 
          // A path gradient paints only inside its ellipse, so r is first filled with the edge
          // color to cover the corners.
-         if (pgb) {
+         if (pathGradient) {
             SolidBrush solid = new SolidBrush(fromColor);
             g.FillRectangle(solid, r);
             solid.Dispose();

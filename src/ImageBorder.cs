@@ -425,10 +425,10 @@ namespace DravoTec.WinForms.Adornments {
 					// Skin items are given to the host during layout, before the inner rectangle
 					// is computed.
 					if ( host != null && skin.Items != null ) {
-						AdornmentElementDrawer[] mix = skin.Items;
-						for ( int n = 0; n < mix.Length; n++ ) {
-							AdornmentElementDrawer m2 = mix[ n ];
-							m2.Draw( host );
+						AdornmentElementDrawer[] items = skin.Items;
+						for ( int n = 0; n < items.Length; n++ ) {
+							AdornmentElementDrawer drawer = items[ n ];
+							drawer.Draw( host );
 						}
 					}
 					// Without MaskExternal, innerRect gets the inner rectangle and rect is reduced
@@ -468,17 +468,17 @@ namespace DravoTec.WinForms.Adornments {
 
 		pf.AdornmentFlags pf.IAdornment.Flags {
 			get {
-				pf.AdornmentFlags arf = pf.AdornmentFlags.RaiseFrameSize;
+				pf.AdornmentFlags flags = pf.AdornmentFlags.RaiseFrameSize;
 				if ( ( skin.Flags & PainterFlags.AdvancedDib ) != 0 ) {
-					arf |= ( pf.AdornmentFlags )2;
+					flags |= ( pf.AdornmentFlags )2;
 				}
 				if ( ( skin.Flags & PainterFlags.MaskExternal ) == 0 ) {
-					arf |= ( pf.AdornmentFlags )4;
+					flags |= ( pf.AdornmentFlags )4;
 				}
 				if ( ( skin.Flags & PainterFlags.InternalLine ) != 0 ) {
-					arf |= pf.AdornmentFlags.LowerClientArea;
+					flags |= pf.AdornmentFlags.LowerClientArea;
 				}
-				return arf;
+				return flags;
 			}
 		}
 
@@ -622,8 +622,8 @@ namespace DravoTec.WinForms.Adornments {
 			if ( bItems && info.host != null && skin.Items != null ) {
 				AdornmentElementDrawer[] infoItems = skin.Items;
 				for ( int n = 0; n < infoItems.Length; n++ ) {
-					AdornmentElementDrawer m2 = infoItems[ n ];
-					m2.DrawWithOffset( info.host, pi.gx, ref r );
+					AdornmentElementDrawer drawer = infoItems[ n ];
+					drawer.DrawWithOffset( info.host, pi.gx, ref r );
 				}
 			}
 			element.TryGetContentRect( ref r, false, skin );
