@@ -8,10 +8,10 @@ namespace DravoTec.WinForms.Adornments
 		internal Rectangle bounds;
 		internal AdornmentElement element;
 
-		public AdornmentElementDrawer(AdornmentSource info)
+		public AdornmentElementDrawer(AdornmentSource source)
 		{
-			this.element = (AdornmentElement)info.GetCachedElement();
-			bounds = AdornmentPainter.ReadRectangle(info);
+			this.element = (AdornmentElement)source.ReadElement();
+			bounds = AdornmentPainter.ReadRectangle(source);
 		}
 
 		public void Draw(IAdornmentHost host)

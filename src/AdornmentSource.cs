@@ -55,7 +55,7 @@ namespace DravoTec.WinForms.Adornments
 		/// <summary>
 		/// The next value as a host element id.
 		/// </summary>
-		public int GetCachedElement()
+		public int ReadElement()
 		{
 			return ReadInt32();
 		}
