@@ -240,7 +240,8 @@ namespace DravoTec.WinForms.Adornments {
 			// corner's height.
 			heightLt = dy;
 			heightRt = maskRt.Height;
-			// With KeepWidestCorners the widest corners seen so far are kept in widestLeft and widestRight.
+			// With KeepWidestCorners the widest corners seen so far are kept in widestLeft and
+			// widestRight.
 			if ( ( layout.options & BorderOptions.KeepWidestCorners ) != 0 ) {
 				layout.widestLeft = Math.Max( layout.widestLeft, dx );
 				layout.widestRight = Math.Max( layout.widestRight, maskRt.Width );
